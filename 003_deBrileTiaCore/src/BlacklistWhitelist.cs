@@ -1,0 +1,11 @@
+namespace de.BrileTia.Core
+{
+    /// <summary>
+    /// Selects whether a list of entries excludes or includes.
+    /// </summary>
+    public enum BlacklistWhitelist
+    {
+        Blacklist = 0,
+        Whitelist = 1
+    }
+}
