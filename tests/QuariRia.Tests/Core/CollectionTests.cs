@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using de.BrileTia.Core.Collection;
+using de.BrileTia.Core.UI;
+using Xunit;
+
+namespace QuariRia.Tests.Core
+{
+    public class CollectionTests
+    {
+        [Fact]
+        public async Task Pool_HandsOutItemsAndMakesAnEmptyPoolWaitForAReturn()
+        {
+            using (var pool = new Pool<string>(new[] { "a", "b" }))
+            {
+                var first = pool.Get();
+                var second = pool.Get();
+                Assert.Equal(0, pool.UnusedItemsCount);
+                Assert.Null(pool.TryGet());
+
+                var waiting = pool.GetAsync();
+                Assert.False(waiting.IsCompleted);
+                first.Release();
+                var third = await waiting;
+                Assert.True(first.IsReleased);
+
+                second.Dispose();
+                second.Dispose();
+                Assert.Equal(1, pool.UnusedItemsCount);
+                third.Dispose();
+                Assert.Equal(2, pool.UnusedItemsCount);
+            }
+        }
+
+        [Fact]
+        public async Task Pool_CancelledWaiterIsSkippedAndDisposeCancelsWaiters()
+        {
+            var pool = new Pool<string>(new[] { "a" });
+            var held = pool.Get();
+            var cancellation = new CancellationTokenSource();
+            var cancelled = pool.GetAsync(PoolGetMode.Blocking, cancellation.Token);
+            var waiting = pool.GetAsync();
+            cancellation.Cancel();
+
+            held.Release();
+            Assert.True(cancelled.IsCanceled);
+            var handle = await waiting;
+            Assert.Equal(0, pool.UnusedItemsCount);
+
+            var pending = pool.GetAsync();
+            pool.Dispose();
+            Assert.True(pending.IsCanceled);
+            handle.Release();
+            Assert.Equal(0, pool.UnusedItemsCount);
+        }
+
+        private sealed class Lengths : SynchronizedCollection<int, string>
+        {
+            public Lengths(ObservableCollection<string> source) : base(source) { }
+            protected override int CreateItem(string item) => item.Length;
+        }
+
+        [Fact]
+        public void SynchronizedCollection_MirrorsAddsRemovesAndMovesConverted()
+        {
+            var source = new ObservableCollection<string> { "a", "bb" };
+            using (var mirror = new Lengths(source))
+            {
+                var actions = new List<NotifyCollectionChangedAction>();
+                mirror.CollectionChanged += (s, e) => actions.Add(e.Action);
+
+                source.Add("cccc");
+                source.Insert(0, "ddd");
+                Assert.Equal(new[] { 3, 1, 2, 4 }, mirror);
+                source.Move(0, 3);
+                Assert.Equal(new[] { 1, 2, 4, 3 }, mirror);
+                source.RemoveAt(1);
+                source[0] = "eeeee";
+                Assert.Equal(new[] { 5, 4, 3 }, mirror);
+                source.Clear();
+                Assert.Empty(mirror);
+
+                Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Move,
+                    NotifyCollectionChangedAction.Remove, NotifyCollectionChangedAction.Replace, NotifyCollectionChangedAction.Reset }, actions.ToArray());
+                Assert.ThrowsAny<NotSupportedException>(() => ((ICollection<int>)mirror).Add(1));
+            }
+            source.Add("after dispose");
+        }
+
+        private sealed class Person : NotifyBase
+        {
+            private string name;
+            public string Name { get => name; set { name = value; RaisePropertyChanged(); } }
+        }
+
+        [Fact]
+        public void NotifyBase_IsSilentWhileInitializingAndRefreshesOnceAtTheEnd()
+        {
+            var person = new Person();
+            var raised = new List<string>();
+            person.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+
+            using (person.BeginInit())
+            {
+                using (person.BeginInit())
+                {
+                    person.Name = "Anna";
+                }
+                person.Name = "Berta";
+                Assert.True(person.IsInitializing);
+            }
+            Assert.Equal(new[] { string.Empty }, raised);
+
+            person.Name = "Carla";
+            Assert.Equal(new[] { string.Empty, nameof(Person.Name) }, raised);
+        }
+
+        [Fact]
+        public void SingletonCollection_KeepsOneInstancePerType()
+        {
+            var singletons = new SingletonCollection<object>((object)new List<string>());
+            Assert.Throws<InvalidOperationException>(() => singletons.Add(new List<string>()));
+            Assert.Throws<ArgumentException>(() => new SingletonCollection<IDisposable>().Add(typeof(string), null));
+            Assert.Same(singletons.Get(typeof(Person)), singletons.Get(typeof(Person)));
+            Assert.Equal(2, singletons.Count);
+        }
+    }
+}
