@@ -7,7 +7,7 @@ namespace de.BrileTia.UI.Converter
     /// <summary>
     /// Lays AddColor behind the bound colour using the "over" blending formula.
     /// </summary>
-    public class AddColorConverter : LSValueConverter<AddColonConverter>
+    public class AddColorConverter : LSValueConverter<AddColorConverter>
     {
         public Color AddColor { get; set; } = Color.FromArgb(0xff, 0x40, 0x80, 0xff);
 

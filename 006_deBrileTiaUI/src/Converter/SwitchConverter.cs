@@ -36,7 +36,7 @@ namespace de.BrileTia.UI.Converter
     /// <summary>
     /// Maps a bool to one of two doubles, and only TrueValue maps back to true.
     /// </summary>
-    public class BoolToDoubleConverter : LSValueConverter<IntToStringConverter>
+    public class BoolToDoubleConverter : LSValueConverter<BoolToDoubleConverter>
     {
         /// <summary>
         /// The default makes true unbounded, for example as a maximum size.

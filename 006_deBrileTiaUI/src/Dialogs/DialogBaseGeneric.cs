@@ -1,0 +1,88 @@
+namespace de.BrileTia.UI.Dialogs
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Windows;
+	using de.BrileTia.Core;
+
+	/// <summary>
+	/// A dialog that creates its window, sets it up from its own settings, shows it and returns
+	/// the result.
+	/// </summary>
+	/// <typeparam name="T">The window type.</typeparam>
+	public abstract class DialogBase<T> : IDialogSettings
+		where T : Window
+	{
+		public IList<KeyAction> KeyActions { get; } = new List<KeyAction>();
+
+		public Window Owner { get; set; }
+
+		public bool SaveWindowStates { get; set; }
+
+		object[] IDialogSettings.SaveWindowStatesFileNameAttibute => this.GetSaveWindowStatesFileNameAttibute();
+
+		public string Title { get; set; }
+
+		public bool Topmost { get; set; }
+
+		/// <summary>
+		/// The window of the last Show or ShowDialog, or null.
+		/// </summary>
+		public T Window { get; private set; }
+
+		public WindowStartupLocation WindowStartupLocation { get; set; } = WindowStartupLocation.CenterOwner;
+
+		protected abstract bool AllowShow { get; }
+
+		protected abstract bool AllowShowDialog { get; }
+
+		/// <summary>
+		/// The dialog's type name; dialogs add what tells their state files apart.
+		/// </summary>
+		public virtual object[] GetSaveWindowStatesFileNameAttibute()
+		{
+			return this.GetType().FullName.ToOneElementArray<object>();
+		}
+
+		/// <summary>
+		/// Shows the window without waiting for it.
+		/// </summary>
+		public void Show()
+		{
+			if (!this.AllowShow)
+			{
+				throw new InvalidOperationException($"{this.GetType()} can not be shown modeless!");
+			}
+			this.CreateWindow().Show();
+		}
+
+		/// <summary>
+		/// Shows the window modally: null or false when it was cancelled or closed, otherwise
+		/// <see cref="GetShowResult"/>.
+		/// </summary>
+		public bool? ShowDialog()
+		{
+			if (!this.AllowShowDialog)
+			{
+				throw new InvalidOperationException($"{this.GetType()} can not be shown modal!");
+			}
+			var window = this.CreateWindow();
+			var result = window.ShowDialog();
+			return result == true ? this.GetShowResult(window) : result;
+		}
+
+		protected abstract T GetDialogInstance();
+
+		protected virtual bool GetShowResult(T window)
+		{
+			return true;
+		}
+
+		private T CreateWindow()
+		{
+			this.Window = this.GetDialogInstance();
+			this.ApplyTo(this.Window);
+			return this.Window;
+		}
+	}
+}
