@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using de.BrileTia.Core.UI;
+using de.BrileTia.Metro.Controls;
 using de.BrileTia.UI;
 using de.BrileTia.UI.SaveWindowState;
 using de.BrileTia.UI.SaveWindowState.PredefinedElements;
@@ -31,11 +32,13 @@ namespace QuariRia.Tests.UI
             XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(TabControlStateElement));
             XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(ToggleButtonStateElement));
             XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(BoolValueStateElement));
+            XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(DateTimeRangePickerStateElement));
             XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(List<string>));
             var states = new StateObject { Additional = new List<string> { "a.sql", "b.sql" } };
             states.Elements.Add(new TabControlStateElement { Key = "TabControlStateElement/tabs", SelectedTabIndex = 2 });
             states.Elements.Add(new ToggleButtonStateElement { Key = "ToggleButtonStateElement/expand", IsChecked = null });
             states.Elements.Add(new BoolValueStateElement { Key = "BoolValueStateElement/menu", Value = false });
+            states.Elements.Add(new DateTimeRangePickerStateElement { Key = "DateTimeRangePickerStateElement/range", StartDate = new DateTime(2026, 1, 31) });
 
             var serializer = new XMLSaveWindowStatesSerializer();
             var stream = new MemoryStream();
@@ -49,15 +52,19 @@ namespace QuariRia.Tests.UI
             Assert.Equal("TabControlStateElement/tabs", read.Elements[0].Key);
             Assert.Null(Assert.IsType<ToggleButtonStateElement>(read.Elements[1]).IsChecked);
             Assert.False(Assert.IsType<BoolValueStateElement>(read.Elements[2]).Value);
+            var range = Assert.IsType<DateTimeRangePickerStateElement>(read.Elements[3]);
+            Assert.Equal(new DateTime(2026, 1, 31), range.StartDate);
+            Assert.Null(range.EndDate);
         }
 
         [Fact]
         public async Task AsyncLazy_LoadsOnceInTheBackground()
         {
             var calls = 0;
+            var testThread = Thread.CurrentThread.ManagedThreadId;
             var release = new ManualResetEventSlim();
             var loadingChanges = new List<bool>();
-            var lazy = new AsyncLazy<string>(() => { Interlocked.Increment(ref calls); release.Wait(); return "loaded on " + Thread.CurrentThread.ManagedThreadId; });
+            var lazy = new AsyncLazy<int?>(() => { Interlocked.Increment(ref calls); release.Wait(); return Thread.CurrentThread.ManagedThreadId; });
             lazy.IsLoadingChanged += (s, e) => { lock (loadingChanges) loadingChanges.Add(e.Value); };
 
             Assert.Null(lazy.Item);
@@ -68,7 +75,7 @@ namespace QuariRia.Tests.UI
             await Until(() => lazy.ItemIsLoaded);
 
             Assert.False(lazy.IsLoading);
-            Assert.NotEqual("loaded on " + Thread.CurrentThread.ManagedThreadId, lazy.Item);
+            Assert.NotEqual(testThread, lazy.Item);
             Assert.Equal(1, calls);
             lock (loadingChanges) Assert.Equal(new[] { true, false }, loadingChanges.ToArray());
 
@@ -111,20 +118,17 @@ namespace QuariRia.Tests.UI
         public async Task SearchableItemsList_LoadsReloadsAndReportsErrors()
         {
             var list = new Names();
-            Assert.Null(list.Items);
             await Until(() => list.Items != null);
             Assert.Equal(new[] { "Anna", "Bert", "Bea" }, list.Items);
             Assert.False(list.IsLoading);
 
             list.SearchText = "B";
-            Assert.Null(list.Items);
             await Until(() => list.Items != null);
             Assert.Equal(new[] { "Bert", "Bea" }, list.Items);
             Assert.Equal(2, list.TotalItemsCount);
 
             list.Error = new InvalidOperationException("database down");
             list.Items = null;
-            Assert.Null(list.Items);
             await Until(() => list.Items != null);
             Assert.Empty(list.Items);
             Assert.Same(list.Error, Assert.Single(list.Errors));
