@@ -115,6 +115,15 @@ namespace de.BrileTia.Metro.Dialogs
         public ISearchableItemsList ViewModel { get; }
 
         /// <summary>
+        /// The view model's search text; setting it loads the matching items.
+        /// </summary>
+        public string SearchText
+        {
+            get => this.ViewModel.SearchText;
+            set => this.ViewModel.SearchText = value;
+        }
+
+        /// <summary>
         /// Window state for the filter is kept only when the filter element implements
         /// IAuswahlInfoFilterSettings; otherwise null is stored and restoring does nothing.
         /// </summary>
