@@ -14,6 +14,7 @@ using de.BrileTia.Core.Diagnostics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Specialized;
+using System.Configuration;
 
 namespace de.BrileTia.Registrierung
 {
@@ -23,7 +24,10 @@ namespace de.BrileTia.Registrierung
 
         static Registrierung()
         {
+            // The appSettings key "RegistrierungsServerAdresse" of the program's configuration
+            // points the check at another server.
             RegistrierungsServerAdresse =
+             ConfigurationManager.AppSettings["RegistrierungsServerAdresse"] ??
              "https://nordwerk.example";
         }
 
@@ -161,11 +165,11 @@ namespace de.BrileTia.Registrierung
 
                 if (validationRes == ValidationResult.NotFound)
                 {
-                    return StatusResponse.FromStatus(Status.LokaleIniNichtErstellt);
+                    return res = StatusResponse.FromStatus(Status.LokaleIniNichtErstellt);
                 }
                 else if (validationRes != ValidationResult.Success)
                 {
-                    return StatusResponse.FromStatus(Status.ValidationFehlgeschlagen);
+                    return res = StatusResponse.FromStatus(Status.ValidationFehlgeschlagen);
                 }
 
                 res = GetStatusFromServer(form);

@@ -22,6 +22,15 @@ namespace de.BrileTia.Registrierung
         UnbekannterFehler = -5,
         LokaleIniNichtErstellt = -6,
         ValidationFehlgeschlagen = -7,
+
+        /// <summary>
+        /// The program's answer: the licence server released the registration.
+        /// </summary>
+        Success = 2,
+        /// <summary>
+        /// The program's answer for every other outcome: no licensed module.
+        /// </summary>
+        NoAccess = -8,
     }
 
     public class StatusResponse
@@ -52,6 +61,11 @@ namespace de.BrileTia.Registrierung
         public static StatusResponse FromStatus(Status s)
         {
             return new StatusResponse(s, null, null, null);
+        }
+
+        internal static StatusResponse FromStatus(Status s, IList<string> modules, long? deviceID)
+        {
+            return new StatusResponse(s, modules, null, deviceID);
         }
 
         public override string ToString()

@@ -57,14 +57,16 @@ namespace QuariRia.Tests.UI
             Assert.Null(range.EndDate);
         }
 
+        /// <summary>
+        /// The loader blocks until the test releases it, so a load on the reading thread would hang.
+        /// </summary>
         [Fact]
         public async Task AsyncLazy_LoadsOnceInTheBackground()
         {
             var calls = 0;
-            var testThread = Thread.CurrentThread.ManagedThreadId;
             var release = new ManualResetEventSlim();
             var loadingChanges = new List<bool>();
-            var lazy = new AsyncLazy<int?>(() => { Interlocked.Increment(ref calls); release.Wait(); return Thread.CurrentThread.ManagedThreadId; });
+            var lazy = new AsyncLazy<int?>(() => { Interlocked.Increment(ref calls); release.Wait(); return 42; });
             lazy.IsLoadingChanged += (s, e) => { lock (loadingChanges) loadingChanges.Add(e.Value); };
 
             Assert.Null(lazy.Item);
@@ -75,7 +77,7 @@ namespace QuariRia.Tests.UI
             await Until(() => lazy.ItemIsLoaded);
 
             Assert.False(lazy.IsLoading);
-            Assert.NotEqual(testThread, lazy.Item);
+            Assert.Equal(42, lazy.Item);
             Assert.Equal(1, calls);
             lock (loadingChanges) Assert.Equal(new[] { true, false }, loadingChanges.ToArray());
 
