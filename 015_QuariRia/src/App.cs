@@ -19,9 +19,6 @@ namespace QuariRia
     using de.BrileTia.Core.Security;
     using de.BrileTia.Core.Threading;
     using de.BrileTia.Metro.Dialogs;
-    using de.BrileTia.Metro.Dialogs.LSDialog;
-    using de.BrileTia.Metro.Dialogs.LSDialog.WithCancel;
-    using de.BrileTia.Metro.Dialogs.LSDialog.WithCancel.AsyncProgress;
     using de.BrileTia.UI;
     using de.BrileTia.UI.SaveWindowState;
     using de.BrileTia.Updater;
@@ -56,7 +53,7 @@ namespace QuariRia
             // Tooltips stay open for Int32.MaxValue milliseconds (about 24.8 days), in practice
             // while the pointer stays.
             ToolTipService.ShowDurationProperty.OverrideMetadata(typeof(DependencyObject), new FrameworkPropertyMetadata(Int32.MaxValue));
-            CurrentVersionNumber = Version.Parse(Properties.Resources.CurrentBuildNumber);
+            CurrentVersionNumber = Version.Parse(QuariRia.Properties.Resources.CurrentBuildNumber);
         }
 
         public static event EventHandler<bool> CheckingForUpdatesStatusChanged;
@@ -517,7 +514,7 @@ namespace QuariRia
             notifyIcon = new NotifyIcon();
             notifyIcon.Click += (s, e) => OpenMainWindow();
             notifyIcon.BalloonTipClicked += (s, e) => OpenMainWindow();
-            notifyIcon.Icon = Properties.Resources.AppIcon;
+            notifyIcon.Icon = QuariRia.Properties.Resources.AppIcon;
 
             var openItem = new MenuItem();
             openItem.Click += (s, e) => OpenMainWindow();

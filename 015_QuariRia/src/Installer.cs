@@ -935,7 +935,7 @@ namespace QuariRia
             {
                 if (!source.HasFiles)
                 {
-                    return true;
+                    return false;
                 }
 
                 dispatcher.Invoke(() =>
@@ -1329,7 +1329,7 @@ namespace QuariRia
                 SaveWindowStates = true;
             }
 
-            public override object[] GetSaveWindowStatesFileNameAttribute()
+            public override object[] GetSaveWindowStatesFileNameAttibute()
             {
                 return AppKey.ToOneElementArray();
             }

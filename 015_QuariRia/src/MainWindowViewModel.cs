@@ -14,6 +14,7 @@ using de.BrileTia.Metro.Dialogs;
 using de.BrileTia.Registrierung;
 using de.BrileTia.Registrierung.Metro;
 using de.BrileTia.UI;
+using de.BrileTia.Updater;
 
 using Forms = System.Windows.Forms;
 
@@ -156,7 +157,7 @@ namespace QuariRia
                    var temppath = Path.Combine(Path.GetTempPath(), "JalvoTorInstaller.exe");
 
                    using (var wc = new WebClient())
-                       wc.DownloadFile("https://updates.example/JalvoTorInstaller", temppath);
+                       wc.DownloadFile(UpdateChecker.UpdateServerAdresse + "/JalvoTorInstaller", temppath);
 
                    Process.Start(temppath);
                }

@@ -5,6 +5,7 @@
 //   GET /versions.json        {"apps":{"KEY":[{"version","beta","date","file"}, ...]}}
 //   GET /files/KEY/FILE       the file
 //   GET /proxy/KEY/FILE       the file with every byte inverted, as the maker's download proxy sends it
+//   GET /FILE                 a file of the folder itself, such as the updater's installer JalvoTorInstaller
 using System;
 using System.IO;
 using System.Linq;
@@ -116,13 +117,13 @@ namespace Stubs.UpdateServer
                 body = Encoding.UTF8.GetBytes(GetVersionList());
                 context.Response.ContentType = "application/json; charset=utf-8";
             }
-            else if (segments.Length == 3 && (segments[0] == "files" || segments[0] == "proxy"))
+            else if (segments.Length == 1 || (segments.Length == 3 && (segments[0] == "files" || segments[0] == "proxy")))
             {
-                var file = Path.GetFullPath(Path.Combine(root, segments[1], segments[2]));
+                var file = Path.GetFullPath(Path.Combine(root, segments.Length == 1 ? segments[0] : Path.Combine(segments[1], segments[2])));
                 if (file.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(file))
                 {
                     body = File.ReadAllBytes(file);
-                    if (segments[0] == "proxy")
+                    if (segments.Length == 3 && segments[0] == "proxy")
                     {
                         for (var i = 0; i < body.Length; i++)
                         {
