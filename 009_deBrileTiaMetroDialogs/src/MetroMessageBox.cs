@@ -54,6 +54,11 @@ namespace de.BrileTia.Metro.Dialogs
         /// </summary>
         public static MessageBoxResult ShowError(Exception exception, MessageBoxButton button)
         {
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                return dispatcher.Invoke(() => ShowError(exception, button));
+            }
             return Show(exception.ToDetailedString(), StringResourceLoader.Instance.FindString("error"), button, MessageBoxImage.Error);
         }
 
