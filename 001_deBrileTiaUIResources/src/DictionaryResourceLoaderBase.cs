@@ -73,10 +73,9 @@ namespace de.BrileTia.UI.Resources
             {
                 return null;
             }
-            var uri = new Uri($"pack://application:,,,/{assembly.GetName().Name};component{path}{prefix}{culture}{fileExtension}", UriKind.Absolute);
             try
             {
-                return new ResourceDictionary { Source = uri };
+                return new ResourceDictionary { Source = new Uri($"pack://application:,,,/{assembly.GetName().Name};component{path}{prefix}{culture}{fileExtension}", UriKind.Absolute) };
             }
             catch (Exception)
             {
