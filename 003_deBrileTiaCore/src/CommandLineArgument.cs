@@ -41,10 +41,10 @@ namespace de.BrileTia.Core
             {
                 return defaultValue;
             }
-            return (T)Convert.ChangeType(value, typeof(T));
+            return value.ChangeType<T>();
         }
 
-        public static CommandLineArgument Parse(string arg)
+        private static CommandLineArgument Parse(string arg)
         {
             var text = arg.TrimStart('-', '/');
             var separator = text.IndexOf('=');
@@ -73,7 +73,5 @@ namespace de.BrileTia.Core
             }
             return null;
         }
-
-        public override string ToString() => Value == null ? Key : Key + "=" + Value;
     }
 }

@@ -23,7 +23,7 @@ namespace de.BrileTia.Core
         /// </summary>
         public static IReadOnlyCollection<T> AsImmutable<T>(this IEnumerable<T> source)
         {
-            return new ReadOnlyCollection<T>(source.ToList());
+            return source.ToReadOnlyCollection();
         }
 
         public static bool Contains<T>(this IEnumerable<T> source, Func<T, bool> predicate)

@@ -11,11 +11,6 @@ namespace de.BrileTia.UI
         public static readonly DependencyProperty GridColumnSortPropertyNameProperty =
             DependencyProperty.RegisterAttached("GridColumnSortPropertyName", typeof(string), typeof(GridViewColumnExtension));
 
-        public static string GetGridColumnSortPropertyName(this GridViewColumn column)
-        {
-            return (string)column.GetValue(GridColumnSortPropertyNameProperty);
-        }
-
         public static void SetGridColumnSortPropertyName(this GridViewColumn column, string propertyName)
         {
             column.SetValue(GridColumnSortPropertyNameProperty, propertyName);

@@ -17,7 +17,6 @@ namespace de.BrileTia.Metro
         public StandaloneMetroWindow(DictionaryResourceLoaderBase loader, IDialogSettings settings)
         {
             Loader = loader;
-            Settings = settings;
             if (loader != null)
             {
                 Resources.MergedDictionaries.Add(loader.Resources);
@@ -26,7 +25,5 @@ namespace de.BrileTia.Metro
         }
 
         public DictionaryResourceLoaderBase Loader { get; }
-
-        public IDialogSettings Settings { get; }
     }
 }

@@ -54,12 +54,9 @@ namespace de.BrileTia.Metro.Dialogs
     public class AboutAssemblyInfoFromAttribute<T> : AboutAssemblyInfo
         where T : Attribute
     {
-        private AboutAssemblyInfoFromAttribute(T attribute, string nameResourceKey, object value) : base(nameResourceKey, value)
+        private AboutAssemblyInfoFromAttribute(string nameResourceKey, object value) : base(nameResourceKey, value)
         {
-            Attribute = attribute;
         }
-
-        public T Attribute { get; }
 
         /// <summary>
         /// The text of <see cref="NameResourceKey"/>, or the key when there is none.
@@ -70,7 +67,7 @@ namespace de.BrileTia.Metro.Dialogs
 
         public static AboutAssemblyInfoFromAttribute<T> CreateWithNameFromResourceKey(T attribute, string nameResourceKey, Func<T, object> getValue)
         {
-            return new AboutAssemblyInfoFromAttribute<T>(attribute, nameResourceKey, getValue(attribute));
+            return new AboutAssemblyInfoFromAttribute<T>(nameResourceKey, getValue(attribute));
         }
     }
 

@@ -29,24 +29,15 @@ namespace de.BrileTia.Metro.Dialogs
             WindowStartupLocation startupLocation, bool topmost, bool showInTaskbar,
             string okCaption, string cancelCaption, string noCaption, string yesCaption)
         {
-            var dispatcher = Application.Current?.Dispatcher;
-            if (dispatcher != null && !dispatcher.CheckAccess())
+            return OnUiThread(() =>
             {
-                return dispatcher.Invoke(() => Show(text, caption, button, image, startupLocation, topmost, showInTaskbar, okCaption, cancelCaption, noCaption, yesCaption));
-            }
-
-            var owner = GetOwner();
-            if (owner == null && startupLocation == WindowStartupLocation.CenterOwner)
-            {
-                startupLocation = WindowStartupLocation.CenterScreen;
-            }
-            var settings = new DialogSettings(caption, topmost, false, startupLocation, new KeyAction[0], null, owner);
-            var window = new MetroMessageBoxWindow(settings, text, button, image, okCaption, cancelCaption, noCaption, yesCaption)
-            {
-                ShowInTaskbar = showInTaskbar
-            };
-            window.ShowDialog();
-            return window.Result;
+                var window = new MetroMessageBoxWindow(CreateSettings(caption, topmost, startupLocation), text, button, image, okCaption, cancelCaption, noCaption, yesCaption)
+                {
+                    ShowInTaskbar = showInTaskbar
+                };
+                window.ShowDialog();
+                return window.Result;
+            });
         }
 
         /// <summary>
@@ -54,12 +45,30 @@ namespace de.BrileTia.Metro.Dialogs
         /// </summary>
         public static MessageBoxResult ShowError(Exception exception, MessageBoxButton button)
         {
-            var dispatcher = Application.Current?.Dispatcher;
-            if (dispatcher != null && !dispatcher.CheckAccess())
+            return OnUiThread(() => Show(exception.ToDetailedString(), StringResourceLoader.Instance.FindString("error"), button, MessageBoxImage.Error));
+        }
+
+        /// <summary>
+        /// Settings of a dialog over the application's active window, else its visible main
+        /// window; without either, centred on the screen.
+        /// </summary>
+        internal static DialogSettings CreateSettings(string title, bool topmost, WindowStartupLocation startupLocation = WindowStartupLocation.CenterOwner)
+        {
+            var owner = GetOwner();
+            if (owner == null && startupLocation == WindowStartupLocation.CenterOwner)
             {
-                return dispatcher.Invoke(() => ShowError(exception, button));
+                startupLocation = WindowStartupLocation.CenterScreen;
             }
-            return Show(exception.ToDetailedString(), StringResourceLoader.Instance.FindString("error"), button, MessageBoxImage.Error);
+            return new DialogSettings(title, topmost, false, startupLocation, new KeyAction[0], null, owner);
+        }
+
+        /// <summary>
+        /// Runs <paramref name="show"/> on the UI thread and waits for its result.
+        /// </summary>
+        internal static T OnUiThread<T>(Func<T> show)
+        {
+            var dispatcher = Application.Current?.Dispatcher;
+            return dispatcher != null && !dispatcher.CheckAccess() ? dispatcher.Invoke(show) : show();
         }
 
         /// <summary>

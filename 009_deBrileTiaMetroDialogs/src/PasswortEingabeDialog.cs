@@ -1,6 +1,3 @@
-using System.Windows;
-using de.BrileTia.UI.Dialogs;
-
 namespace de.BrileTia.Metro.Dialogs
 {
     public static class PasswortEingabeDialog
@@ -10,16 +7,11 @@ namespace de.BrileTia.Metro.Dialogs
         /// </summary>
         public static string Show(string title)
         {
-            var dispatcher = Application.Current?.Dispatcher;
-            if (dispatcher != null && !dispatcher.CheckAccess())
+            return MetroMessageBox.OnUiThread(() =>
             {
-                return dispatcher.Invoke(() => Show(title));
-            }
-            var owner = MetroMessageBox.GetOwner();
-            var settings = new DialogSettings(title, owner == null, false,
-                owner == null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner, new KeyAction[0], null, owner);
-            var window = new PasswortEingabeDialogWindow(settings);
-            return window.ShowDialog() == true ? window.Password : null;
+                var window = new PasswortEingabeDialogWindow(MetroMessageBox.CreateSettings(title, MetroMessageBox.GetOwner() == null));
+                return window.ShowDialog() == true ? window.Password : null;
+            });
         }
     }
 }

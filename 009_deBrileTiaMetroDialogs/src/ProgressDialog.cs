@@ -1,7 +1,5 @@
 using System;
-using System.Windows;
 using de.BrileTia.Core.UI;
-using de.BrileTia.UI.Dialogs;
 
 namespace de.BrileTia.Metro.Dialogs
 {
@@ -19,25 +17,20 @@ namespace de.BrileTia.Metro.Dialogs
         public string Title { get; set; }
 
         /// <summary>
-        /// Shows the window until <see cref="Close"/> is called or the user cancels; true when it
-        /// was closed by Close.
+        /// Shows the window until <see cref="Close"/> is called or the user cancels.
         /// </summary>
-        public bool ShowDialog()
+        public void ShowDialog()
         {
             ProgressDialogWindow created;
             lock (sync)
             {
                 if (closeRequested)
                 {
-                    return true;
+                    return;
                 }
-                var owner = MetroMessageBox.GetOwner();
-                var settings = new DialogSettings(Title, false, false,
-                    owner == null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner, new KeyAction[0], null, owner);
-                created = window = new ProgressDialogWindow(settings, this);
+                created = window = new ProgressDialogWindow(MetroMessageBox.CreateSettings(Title, false), this);
             }
             created.ShowDialog();
-            return created.CloseRequested;
         }
 
         public void Close()

@@ -5,24 +5,16 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Threading;
 
 namespace Stubs.LicenseServer
 {
-    public sealed class LicenseServerStandIn : IDisposable
+    public sealed class LicenseServerStandIn : HttpStandIn
     {
         public const string ApiPath = "/REGISTRIERUNG/v2/index.php";
 
-        private readonly HttpListener listener = new HttpListener();
-        private readonly Thread thread;
-
         /// <param name="prefix">Such as http://127.0.0.1:48151/</param>
-        public LicenseServerStandIn(string prefix)
+        public LicenseServerStandIn(string prefix) : base(prefix)
         {
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            thread = new Thread(Serve) { IsBackground = true, Name = nameof(LicenseServerStandIn) };
-            thread.Start();
         }
 
         /// <summary>
@@ -64,36 +56,18 @@ namespace Stubs.LicenseServer
             }
         }
 
-        public void Dispose()
+        protected override void Answer(HttpListenerContext context)
         {
-            listener.Close();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
+            using (var reader = new StreamReader(context.Request.InputStream))
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                using (var reader = new StreamReader(context.Request.InputStream))
-                {
-                    reader.ReadToEnd();
-                }
-                var answer = Answer(context.Request.Url.AbsolutePath, context.Request.Url.Query.TrimStart('?'));
-                Requests++;
-                var bytes = Encoding.UTF8.GetBytes(answer ?? "not found");
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                context.Response.ContentType = "application/json; charset=utf-8";
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                reader.ReadToEnd();
             }
+            var answer = Answer(context.Request.Url.AbsolutePath, context.Request.Url.Query.TrimStart('?'));
+            Requests++;
+            var bytes = Encoding.UTF8.GetBytes(answer ?? "not found");
+            context.Response.StatusCode = answer == null ? 404 : 200;
+            context.Response.ContentType = "application/json; charset=utf-8";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
         }
     }
 }

@@ -11,24 +11,19 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace Stubs.UpdateServer
 {
-    public sealed class UpdateServerStandIn : IDisposable
+    public sealed class UpdateServerStandIn : HttpStandIn
     {
-        private readonly HttpListener listener = new HttpListener();
         private readonly string root;
 
         /// <param name="prefix">Such as http://127.0.0.1:48152/</param>
         /// <param name="root">The folder with one subfolder per application key.</param>
-        public UpdateServerStandIn(string prefix, string root)
+        public UpdateServerStandIn(string prefix, string root) : base(prefix)
         {
             this.root = Path.GetFullPath(root);
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            new Thread(Serve) { IsBackground = true, Name = nameof(UpdateServerStandIn) }.Start();
         }
 
         public static void Main(string[] args)
@@ -77,38 +72,7 @@ namespace Stubs.UpdateServer
             return new JObject { ["apps"] = apps }.ToString();
         }
 
-        public void Dispose()
-        {
-            listener.Close();
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                try
-                {
-                    Answer(context);
-                }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine(ex);
-                    context.Response.StatusCode = 500;
-                }
-                context.Response.Close();
-            }
-        }
-
-        private void Answer(HttpListenerContext context)
+        protected override void Answer(HttpListenerContext context)
         {
             var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
             byte[] body = null;

@@ -11,8 +11,6 @@ namespace de.BrileTia.Core.Collection
     {
         private int isDisposed;
 
-        public bool IsDisposed => isDisposed != 0;
-
         public void Dispose()
         {
             if (Interlocked.Exchange(ref isDisposed, 1) != 0)

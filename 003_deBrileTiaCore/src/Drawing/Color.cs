@@ -5,7 +5,7 @@ namespace de.BrileTia.Core.Drawing
     /// <summary>
     /// An ARGB colour that casts to the WPF colour.
     /// </summary>
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public byte A { get; set; }
         public byte R { get; set; }
@@ -28,10 +28,6 @@ namespace de.BrileTia.Core.Drawing
                 ? FromARGB(255, 255, (510 * p).ToClampedByte(), 0)
                 : FromARGB(255, (510 * (1 - p)).ToClampedByte(), 255, 0);
         }
-
-        public bool Equals(Color other) => A == other.A && R == other.R && G == other.G && B == other.B;
-        public override bool Equals(object obj) => obj is Color other && Equals(other);
-        public override int GetHashCode() => (A << 24) | (R << 16) | (G << 8) | B;
 
         public static explicit operator System.Windows.Media.Color(Color color)
         {

@@ -39,7 +39,7 @@ namespace de.BrileTia.UI.SaveWindowState
         public event LSEventHandler<SaveWindowStates, LSGenericEventArgs<StateObject>> PreviewSaveEvent;
 
         /// <summary>
-        /// The folder of the state files; without it, the settings folder of the entry assembly.
+        /// The folder of the state files; without it, the maker's settings folder.
         /// </summary>
         public static string ForceDirectory { get; set; }
 
@@ -51,7 +51,7 @@ namespace de.BrileTia.UI.SaveWindowState
         /// </summary>
         public object[] FileNameAttributes { get; set; }
 
-        public string FileName
+        private string FileName
         {
             get
             {
@@ -61,12 +61,11 @@ namespace de.BrileTia.UI.SaveWindowState
                 {
                     name = name.Replace(c, '_');
                 }
-                var directory = ForceDirectory ?? LSPath.GetAppSettingsDirectory(Assembly.GetEntryAssembly()?.GetName().Name ?? "LSDOTNETUI");
-                return Path.Combine(directory, name + Serializer.FileExtension);
+                return Path.Combine(ForceDirectory ?? LSPath.SettingsDirectory, name + Serializer.FileExtension);
             }
         }
 
-        public string WindowTypeName { get; }
+        private string WindowTypeName { get; }
 
         /// <summary>
         /// The element types of the registered handlers, which the serializer must know.
@@ -101,7 +100,7 @@ namespace de.BrileTia.UI.SaveWindowState
         /// <summary>
         /// Registers the handlers named by the attributes of the assemblies loaded so far.
         /// </summary>
-        public static void RegisterHandlersOfLoadedAssemblies()
+        private static void RegisterHandlersOfLoadedAssemblies()
         {
             lock (handlers)
             {
