@@ -203,11 +203,11 @@ namespace QuariRia
                             }
                             else if(!Config.AlwaysDownloadFile && Config.AutoDownload)
                             {
-                                installerFlagsForAll |= InstallerFlags.IsAutoInstall | InstallerFlags.JustDownload;
+                                flags |= InstallerFlags.IsAutoInstall | InstallerFlags.JustDownload;
                             }
 
-                            // Only software with auto install enabled is handed to the installer
-                            // here. Other entries only change the shared flags.
+                            // Software with auto install enabled is installed; with auto download
+                            // the other software is only downloaded.
                             if (flags != InstallerFlags.None)
                             {
                                 flags |= installerFlagsForAll;

@@ -267,7 +267,7 @@ namespace QuariRia
             {
                 try
                 {
-                    var path = soft.InstalledInfo.Path;
+                    var path = soft.Path;
 
                     if (Directory.Exists(path))
                     {
