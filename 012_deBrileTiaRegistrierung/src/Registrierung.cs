@@ -22,13 +22,19 @@ namespace de.BrileTia.Registrierung
     {
         public static readonly string RegistrierungsServerAdresse;
 
+        /// <summary>
+        /// The maker's licence server; only a check against it can release the licence.
+        /// </summary>
+        public const string EingebauteServerAdresse =
+             "https://nordwerk.example";
+
         static Registrierung()
         {
             // The appSettings key "RegistrierungsServerAdresse" of the program's configuration
             // points the check at another server.
             RegistrierungsServerAdresse =
-             ConfigurationManager.AppSettings["RegistrierungsServerAdresse"] ??
-             "https://nordwerk.example";
+             (ConfigurationManager.AppSettings["RegistrierungsServerAdresse"] ??
+             EingebauteServerAdresse).TrimEnd('/');
         }
 
         public static IRegForm LastCheckedRegForm { get; private set; }

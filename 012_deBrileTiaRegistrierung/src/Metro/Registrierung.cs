@@ -16,10 +16,18 @@ namespace de.BrileTia.Registrierung.Metro
         public static IRegForm LastCheckedRegForm => Checker.LastCheckedRegForm;
 
         /// <summary>
-        /// The modules of the last check; empty unless the server released the registration.
+        /// Whether the last check released the registration on the maker's licence server; a
+        /// server at another address releases nothing.
+        /// </summary>
+        private static bool Freigegeben =>
+            Checker.LastStatusRsponse?.Status == Status.RegistrierungFreigegeben &&
+            Checker.RegistrierungsServerAdresse == Checker.EingebauteServerAdresse;
+
+        /// <summary>
+        /// The modules of the last check; empty unless the licence server released the registration.
         /// </summary>
         public static IReadOnlyCollection<string> LastModules =>
-            Checker.LastStatusRsponse?.Status == Status.RegistrierungFreigegeben ? Checker.LastStatusRsponse.Modules ?? noModules : noModules;
+            Freigegeben ? Checker.LastStatusRsponse.Modules ?? noModules : noModules;
 
         /// <summary>
         /// This machine's registration form of <paramref name="applicationName"/>, read from its
@@ -38,7 +46,7 @@ namespace de.BrileTia.Registrierung.Metro
         public static StatusResponse RegistrierungPruefenUndNotfallsRegistrieren(IRegForm form, bool allowRegistration)
         {
             var response = Checker.RegistrierungPruefen(form);
-            if (response.Status == Status.RegistrierungFreigegeben)
+            if (Freigegeben)
             {
                 return StatusResponse.FromStatus(Status.Success, response.Modules ?? noModules, response.DeviceID);
             }

@@ -1,5 +1,9 @@
+extern alias LicenseServer;
+
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
 using de.BrileTia.Core.IO;
 using de.BrileTia.Registrierung;
 using Microsoft.Win32;
@@ -67,6 +71,37 @@ namespace QuariRia.Tests.Registrierung
                 Assert.True(File.Exists(FormFile));
                 Assert.Equal(ValidationResult.NotFound, form.Validate());
                 Assert.True(ProgramCheck.GetRegForm(app).LasReadResult);
+            }
+        }
+
+        /// <summary>
+        /// A server of the test's own at the configured address that releases every registration.
+        /// </summary>
+        private sealed class ReleasingServer : LicenseServer::Stubs.HttpStandIn
+        {
+            public ReleasingServer() : base(ServerPrefix)
+            {
+            }
+
+            protected override void Answer(HttpListenerContext context)
+            {
+                var bytes = Encoding.UTF8.GetBytes("{\"success\":true,\"data\":{\"freigabe\":1,\"modules\":[\"IM32\"],\"ID\":1}}");
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        [Fact]
+        public void ServerAtAnotherAddress_ReleasesNoLicence()
+        {
+            using (new ReleasingServer())
+            {
+                var result = ProgramCheck.RegistrierungPruefenUndNotfallsRegistrieren(WriteFilledForm(), true);
+
+                Assert.Equal(Status.RegistrierungFreigegeben, Checker.LastStatusRsponse.Status);
+                Assert.Equal(Status.NoAccess, result.Status);
+                Assert.Empty(result.Modules);
+                Assert.Empty(ProgramCheck.LastModules);
+                Assert.Empty(ProgramCheck.LastCheckedRegForm.LastModules);
             }
         }
 
