@@ -23,7 +23,7 @@ namespace Stubs.UpdateServer
         /// <param name="root">The folder with one subfolder per application key.</param>
         public UpdateServerStandIn(string prefix, string root) : base(prefix)
         {
-            this.root = Path.GetFullPath(root);
+            this.root = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar);
         }
 
         public static void Main(string[] args)
@@ -55,7 +55,8 @@ namespace Stubs.UpdateServer
                     var name = Path.GetFileNameWithoutExtension(file);
                     var parts = name.Split('_');
                     var beta = parts.Length > 2 && string.Equals(parts[parts.Length - 1], "beta", StringComparison.OrdinalIgnoreCase);
-                    if (parts.Length < 2 || !Version.TryParse(parts[parts.Length - (beta ? 2 : 1)], out var version))
+                    // A version file has an extension such as .zip or .exe, not a version number's last part.
+                    if (!Path.GetExtension(file).Any(char.IsLetter) || parts.Length < 2 || !Version.TryParse(parts[parts.Length - (beta ? 2 : 1)], out var version))
                     {
                         continue;
                     }
@@ -74,7 +75,7 @@ namespace Stubs.UpdateServer
 
         protected override void Answer(HttpListenerContext context)
         {
-            var segments = context.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+            var segments = context.Request.RawUrl.Split('?')[0].Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
             byte[] body = null;
             if (segments.Length == 1 && segments[0] == "versions.json")
             {
