@@ -72,6 +72,7 @@ namespace de.BrileTia.UI.SaveWindowState
         /// </summary>
         public static IEnumerable<Type> GetRegisteredStateElementHandlerTypes()
         {
+            RegisterHandlersOfLoadedAssemblies();
             lock (handlers)
             {
                 return handlers.SelectMany(h => new[] { h.StateElementType }.Concat(h.GetAllChildStateElementTypes() ?? Enumerable.Empty<Type>()))
@@ -110,9 +111,16 @@ namespace de.BrileTia.UI.SaveWindowState
                     {
                         continue;
                     }
-                    foreach (var attribute in assembly.GetCustomAttributes<StateElementHandlerAttribute>())
+                    try
                     {
-                        handlers.Add((IStateElementHandler)Activator.CreateInstance(attribute.HandlerType, nonPublic: true));
+                        foreach (var attribute in assembly.GetCustomAttributes<StateElementHandlerAttribute>())
+                        {
+                            handlers.Add((IStateElementHandler)Activator.CreateInstance(attribute.HandlerType, nonPublic: true));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Diagnostics.Trace.TraceWarning("State element handlers of " + assembly.FullName + " not loadable: " + ex.ToDetailedString());
                     }
                 }
             }

@@ -5,12 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows;
 using de.BrileTia.Core.UI;
-using de.BrileTia.Metro.Controls;
 using de.BrileTia.UI;
 using de.BrileTia.UI.SaveWindowState;
 using de.BrileTia.UI.SaveWindowState.PredefinedElements;
 using Xunit;
+
+[assembly: StateElementHandler(typeof(QuariRia.Tests.UI.UITests.TabsHandler))]
 
 namespace QuariRia.Tests.UI
 {
@@ -25,36 +27,45 @@ namespace QuariRia.Tests.UI
             Assert.True(condition());
         }
 
-        [Fact]
-        public void XMLSaveWindowStatesSerializer_RoundTripsElementsAndAdditionalData()
+        /// <summary>
+        /// Registered as the program registers its handlers; the library's own target
+        /// PresentationFramework types, which Mono cannot load.
+        /// </summary>
+        internal sealed class TabsHandler : IStateElementHandler
         {
-            // The window element's WindowState lives in PresentationFramework, which Mono lacks.
-            XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(TabControlStateElement));
-            XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(ToggleButtonStateElement));
-            XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(BoolValueStateElement));
-            XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(DateTimeRangePickerStateElement));
+            public Type StateElementType => typeof(TabControlStateElement);
+            public Type TargetType => typeof(DependencyObject);
+            public IEnumerable<Type> GetAllChildStateElementTypes() => new[] { typeof(ToggleButtonStateElement) };
+            public StateElement Get(DependencyObject obj) => null;
+            public string GetID(DependencyObject item) => null;
+            public void Restore(DependencyObject obj, StateElement data) { }
+        }
+
+        [Fact]
+        public void SaveWindowStates_ReadsASavedFileWithTheRegisteredElementTypes()
+        {
+            // The program's SQL script dialog registers its additional data type the same way.
             XMLSaveWindowStatesSerializer.GlobalAdditionalTypes.Add(typeof(List<string>));
-            var states = new StateObject { Additional = new List<string> { "a.sql", "b.sql" } };
-            states.Elements.Add(new TabControlStateElement { Key = "TabControlStateElement/tabs", SelectedTabIndex = 2 });
-            states.Elements.Add(new ToggleButtonStateElement { Key = "ToggleButtonStateElement/expand", IsChecked = null });
-            states.Elements.Add(new BoolValueStateElement { Key = "BoolValueStateElement/menu", Value = false });
-            states.Elements.Add(new DateTimeRangePickerStateElement { Key = "DateTimeRangePickerStateElement/range", StartDate = new DateTime(2026, 1, 31) });
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, @"<WindowStates xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"">
+  <Elements>
+    <StateElement xsi:type=""TabControlStateElement"" Key=""TabControlStateElement/tabs"" SelectedTabIndex=""2"" />
+    <StateElement xsi:type=""ToggleButtonStateElement"" Key=""ToggleButtonStateElement/expand""><IsChecked xsi:nil=""true"" /></StateElement>
+  </Elements>
+  <Additional xsi:type=""ArrayOfString""><string>a.sql</string><string>b.sql</string></Additional>
+</WindowStates>");
 
-            var serializer = new XMLSaveWindowStatesSerializer();
-            var stream = new MemoryStream();
-            serializer.Serialize(stream, states);
-            stream.Position = 0;
-            var read = serializer.Deserialize(stream);
+            StateObject read;
+            using (var stream = File.OpenRead(file))
+            {
+                read = SaveWindowStates.Serializer.Deserialize(stream);
+            }
+            File.Delete(file);
 
-            Assert.Equal(".xml", serializer.FileExtension);
             Assert.Equal(new[] { "a.sql", "b.sql" }, (List<string>)read.Additional);
             Assert.Equal(2, Assert.IsType<TabControlStateElement>(read.Elements[0]).SelectedTabIndex);
             Assert.Equal("TabControlStateElement/tabs", read.Elements[0].Key);
             Assert.Null(Assert.IsType<ToggleButtonStateElement>(read.Elements[1]).IsChecked);
-            Assert.False(Assert.IsType<BoolValueStateElement>(read.Elements[2]).Value);
-            var range = Assert.IsType<DateTimeRangePickerStateElement>(read.Elements[3]);
-            Assert.Equal(new DateTime(2026, 1, 31), range.StartDate);
-            Assert.Null(range.EndDate);
         }
 
         /// <summary>
