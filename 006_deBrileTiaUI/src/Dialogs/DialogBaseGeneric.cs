@@ -37,11 +37,12 @@ namespace de.BrileTia.UI.Dialogs
 		protected abstract bool AllowShowDialog { get; }
 
 		/// <summary>
-		/// The dialog's type name; dialogs add what tells their state files apart.
+		/// The dialog's type name with its type arguments but no assembly names, short enough for
+		/// a file name; dialogs add what tells their state files apart.
 		/// </summary>
 		public virtual object[] GetSaveWindowStatesFileNameAttibute()
 		{
-			return this.GetType().FullName.ToOneElementArray<object>();
+			return this.GetType().ToString().ToOneElementArray<object>();
 		}
 
 		/// <summary>
