@@ -55,6 +55,7 @@ namespace de.BrileTia.Metro.Dialogs
                 view.Columns.Add(column.ToGridViewColumn());
             }
             listView.View = view;
+            listView.EnableGridColumnSorting();
             listView.SelectedValuePath = infos.SelectedValuePath;
             listView.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(IAuswahlInfos.ViewModel) + "." + nameof(ISearchableItemsList.Items)));
             listView.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty,
