@@ -29,7 +29,6 @@ namespace de.BrileTia.UI
         private CancellationTokenSource loading;
         private string searchText;
         private T selectedItem;
-        private long totalItemsCount;
 
         public event LSValueEventHandler<IIsLoading, bool> IsLoadingChanged;
 
@@ -111,16 +110,7 @@ namespace de.BrileTia.UI
             }
         }
 
-        object IItemsList.SelectedItem
-        {
-            get => SelectedItem;
-            set => SelectedItem = value is T item ? item : default(T);
-        }
-
-        /// <summary>
-        /// The number of items the last load found, which may exceed the items it returned.
-        /// </summary>
-        public long TotalItemsCount => Interlocked.Read(ref totalItemsCount);
+        object IItemsList.SelectedItem => SelectedItem;
 
         protected abstract ObservableCollection<T> LoadItems(CancellationToken token, out long totalItemsCount);
 
@@ -135,11 +125,10 @@ namespace de.BrileTia.UI
         private void Load(CancellationTokenSource source, CancellationToken token)
         {
             ObservableCollection<T> loaded = null;
-            long total = 0;
             Exception error = null;
             try
             {
-                loaded = LoadItems(token, out total);
+                loaded = LoadItems(token, out _);
             }
             catch (Exception ex)
             {
@@ -154,9 +143,7 @@ namespace de.BrileTia.UI
                 loading = null;
                 items = loaded ?? new ObservableCollection<T>();
             }
-            Interlocked.Exchange(ref totalItemsCount, total);
             RaisePropertyChanged(nameof(Items));
-            RaisePropertyChanged(nameof(TotalItemsCount));
             RaiseIsLoadingChanged(false);
             if (error != null)
             {

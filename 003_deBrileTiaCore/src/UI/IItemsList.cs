@@ -9,7 +9,7 @@ namespace de.BrileTia.Core.UI
     public interface IItemsList
     {
         IEnumerable Items { get; }
-        object SelectedItem { get; set; }
+        object SelectedItem { get; }
     }
 
     /// <typeparam name="TSelectedValue">The type of the value that the selected item stands for.</typeparam>

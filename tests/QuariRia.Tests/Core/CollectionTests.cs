@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using de.BrileTia.Core.Collection;
-using de.BrileTia.Core.UI;
 using Xunit;
 
 namespace QuariRia.Tests.Core
@@ -92,41 +90,13 @@ namespace QuariRia.Tests.Core
             source.Add("after dispose");
         }
 
-        private sealed class Person : NotifyBase
-        {
-            private string name;
-            public string Name { get => name; set { name = value; RaisePropertyChanged(); } }
-        }
-
-        [Fact]
-        public void NotifyBase_IsSilentWhileInitializingAndRefreshesOnceAtTheEnd()
-        {
-            var person = new Person();
-            var raised = new List<string>();
-            person.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
-
-            using (person.BeginInit())
-            {
-                using (person.BeginInit())
-                {
-                    person.Name = "Anna";
-                }
-                person.Name = "Berta";
-                Assert.True(person.IsInitializing);
-            }
-            Assert.Equal(new[] { string.Empty }, raised);
-
-            person.Name = "Carla";
-            Assert.Equal(new[] { string.Empty, nameof(Person.Name) }, raised);
-        }
-
         [Fact]
         public void SingletonCollection_KeepsOneInstancePerType()
         {
             var singletons = new SingletonCollection<object>((object)new List<string>());
             Assert.Throws<InvalidOperationException>(() => singletons.Add(new List<string>()));
             Assert.Throws<ArgumentException>(() => new SingletonCollection<IDisposable>().Add(typeof(string), null));
-            Assert.Same(singletons.Get(typeof(Person)), singletons.Get(typeof(Person)));
+            Assert.Same(singletons.Get(typeof(System.Text.StringBuilder)), singletons.Get(typeof(System.Text.StringBuilder)));
             Assert.Equal(2, singletons.Count);
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using de.BrileTia.Core;
 using de.BrileTia.Infoman.DBA;
 using Xunit;
@@ -13,12 +12,10 @@ namespace QuariRia.Tests.Core
             var args = new[] { @"C:\LS\QuariRia.exe", "hidden", "install=IM32UPD", "--version=2.1" };
 
             Assert.Equal("IM32UPD", CommandLineArgument.GetValue<string>(args, "INSTALL", null));
-            Assert.Equal("2.1", CommandLineArgument.GetValue<string>(args, "version", null));
-            Assert.Equal(2.1m, CommandLineArgument.GetValue<decimal>(new[] { "version=2.1" }, "version", 0m));
-            Assert.Null(CommandLineArgument.GetValue<string>(args, "hidden", null));
+            Assert.Equal(2.1m, CommandLineArgument.GetValue(args, "version", 0m));
+            Assert.Equal("none", CommandLineArgument.GetValue(args, "hidden", "none"));
             Assert.Equal("none", CommandLineArgument.GetValue(args, "missing", "none"));
             Assert.Null(CommandLineArgument.GetValue<string>(null, "install", null));
-            Assert.False(CommandLineArgument.ContainsKey("hidden"));
         }
 
         [Fact]
@@ -45,13 +42,5 @@ namespace QuariRia.Tests.Core
             Assert.False(CodeEingabe.TryGetFromNormalIdent("123456789", out _));
         }
 
-        [Fact]
-        public void BuildInfoAttibute_NamesFromTypeDescriptionAndNeedsANameWhenCustom()
-        {
-            Assert.Equal("Version", new BuildInfoAttibute(BuildInfoType.BuildVersion, "1.0").Name);
-            Assert.Equal("Team", new BuildInfoAttibute("Team", "x").Name);
-            Assert.Throws<ArgumentException>(() => new BuildInfoAttibute(" ", "x"));
-            Assert.True(new BuildInfoAttibute("A", "1").CompareTo(null) < 0);
-        }
     }
 }

@@ -39,21 +39,22 @@ namespace QuariRia.Tests.Core
 
         private sealed class ListQueue : BackgroundQueue
         {
-            private readonly ConcurrentQueue<IWorkItem> items = new ConcurrentQueue<IWorkItem>();
+            public readonly ConcurrentQueue<IWorkItem> Stored = new ConcurrentQueue<IWorkItem>();
             public readonly ConcurrentBag<IProgress> Started = new ConcurrentBag<IProgress>();
 
             public ListQueue(int workers, bool start = true) : base(workers, "test", 0, 50, start) { }
 
             protected override void RemoveWorkItemFromStorage(IWorkItem item) { }
-            protected override void SaveWorkItemToStorage(IWorkItem item) => items.Enqueue(item);
+            protected override void SaveWorkItemToStorage(IWorkItem item) => Stored.Enqueue(item);
             protected override void UpdateWorkItemInStorage(IWorkItem item) { }
-            protected override bool TryGetNextWorkItem(out IWorkItem item) => items.TryDequeue(out item);
+            protected override bool TryGetNextWorkItem(out IWorkItem item) => Stored.TryDequeue(out item);
             protected override void OnStartedWorker(IBackgroundQueueWorker worker, IWorkItem item, IProgress progress) => Started.Add(progress);
         }
 
         private sealed class CountingWork : IWorkItem
         {
-            public readonly TaskCompletionSource<string> Done = new TaskCompletionSource<string>();
+            // The test goes on off the worker thread, which Stop waits for.
+            public readonly TaskCompletionSource<string> Done = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             public void Execute(BackgroundQueue queue, IProgress progress)
             {
@@ -79,10 +80,12 @@ namespace QuariRia.Tests.Core
                 Assert.Equal(3, queue.Started.Count);
                 Assert.All(queue.Started, p => Assert.Equal(2, p.Value));
 
-                await queue.StopAsync();
+                // Stopped is reached only after the coordinator has left its loop. Stop waits on
+                // this thread: an awaited StopAsync would go on, and dispose, on the coordinator.
+                queue.Stop();
                 var late = new CountingWork();
                 queue.Add(late);
-                await Task.Delay(300);
+                Assert.Same(late, Assert.Single(queue.Stored));
                 Assert.False(late.Done.Task.IsCompleted);
             }
         }

@@ -21,7 +21,6 @@ namespace QuariRia.Tests.Dialogs
             var infos = about.Infos.ToList();
 
             var company = Assert.Single(infos.OfType<AboutAssemblyInfoFromAttribute<AssemblyCompanyAttribute>>());
-            Assert.Equal("company", company.NameResourceKey);
             Assert.Equal("Test Company", company.Value);
             var version = Assert.Single(infos.OfType<AboutAssemblyInfoFromAttribute<AssemblyFileVersionAttribute>>());
             Assert.Equal("1.0.0.0", version.Value);

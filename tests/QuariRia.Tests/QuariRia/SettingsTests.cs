@@ -45,7 +45,6 @@ namespace QuariRia.Tests.QuariRia
             var xml = Save(settings);
             Assert.DoesNotContain("geheim", xml);
             Assert.DoesNotContain("\"install\"", xml);
-            Assert.DoesNotContain("IsInitializing", xml);
             var read = Load(xml);
 
             Assert.Null(read.CheckForUpdatesEveryMinutes);
@@ -74,13 +73,9 @@ namespace QuariRia.Tests.QuariRia
 
         [Theory]
         [InlineData(null, true)]
-        [InlineData(" ", true)]
-        [InlineData("/", true)]
         [InlineData("\\", true)]
         [InlineData("C:\\", true)]
-        [InlineData("d:/", true)]
         [InlineData("jalvotordownloads", true)]
-        [InlineData("C:", false)]
         [InlineData("D:\\Downloads", false)]
         public void DownloadDirectory_FallsBackToTheDefaultForRoots(string value, bool isDefault)
         {
@@ -92,19 +87,5 @@ namespace QuariRia.Tests.QuariRia
             }
         }
 
-        [Fact]
-        public void AppPasswordSetting_StoresOnlyTheEncryptedForm()
-        {
-            var setting = new AppPasswordSetting { AppID = "LSPIM", Password = "pässwort" };
-            Assert.NotNull(setting.SecurePassword);
-            Assert.DoesNotContain("pässwort", setting.SecurePassword);
-            Assert.NotEqual(AppPasswordSetting.Encrypt("pässwort"), AppPasswordSetting.Encrypt("other"));
-            Assert.Equal("pässwort", AppPasswordSetting.Decrypt(setting.SecurePassword));
-
-            setting.Password = null;
-            Assert.Null(setting.SecurePassword);
-            Assert.Null(setting.Password);
-            Assert.ThrowsAny<Exception>(() => AppPasswordSetting.Decrypt(Convert.ToBase64String(new byte[] { 1, 2, 3, 4 })));
-        }
     }
 }

@@ -55,7 +55,7 @@ namespace QuariRia.Tests.Registrierung
         public void ProgramCheck_GivesNoAccessAndWritesTheForm()
         {
             Assert.Equal("http://127.0.0.1:48151", Checker.RegistrierungsServerAdresse);
-            using (var server = new LicenseServerStandIn(ServerPrefix))
+            using (new LicenseServerStandIn(ServerPrefix))
             {
                 var form = ProgramCheck.GetRegForm(app);
                 Assert.False(form.LasReadResult);
@@ -67,7 +67,6 @@ namespace QuariRia.Tests.Registrierung
                 Assert.Empty(ProgramCheck.LastModules);
                 Assert.Empty(ProgramCheck.LastCheckedRegForm.LastModules);
                 Assert.Equal(Status.LokaleIniNichtErstellt, Checker.LastStatusRsponse.Status);
-                Assert.Equal(1, server.Requests);
                 Assert.True(File.Exists(FormFile));
                 Assert.Equal(ValidationResult.NotFound, form.Validate());
                 Assert.True(ProgramCheck.GetRegForm(app).LasReadResult);

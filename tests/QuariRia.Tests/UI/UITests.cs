@@ -119,9 +119,8 @@ namespace QuariRia.Tests.UI
             {
                 Interlocked.Increment(ref Loads);
                 if (Error != null) throw Error;
-                var found = Source.Where(n => SearchText == null || n.StartsWith(SearchText)).ToList();
-                totalItemsCount = found.Count;
-                return new ObservableCollection<string>(found);
+                totalItemsCount = 0;
+                return new ObservableCollection<string>(Source.Where(n => SearchText == null || n.StartsWith(SearchText)));
             }
 
             protected override void OnLoadError(Exception ex) => Errors.Add(ex);
@@ -138,17 +137,13 @@ namespace QuariRia.Tests.UI
             list.SearchText = "B";
             await Until(() => list.Items != null);
             Assert.Equal(new[] { "Bert", "Bea" }, list.Items);
-            Assert.Equal(2, list.TotalItemsCount);
 
             list.Error = new InvalidOperationException("database down");
-            list.Items = null;
+            list.SearchText = "A";
             await Until(() => list.Items != null);
             Assert.Empty(list.Items);
             Assert.Same(list.Error, Assert.Single(list.Errors));
             Assert.Equal(3, list.Loads);
-
-            ((IItemsList)list).SelectedItem = "Bea";
-            Assert.Equal("Bea", list.SelectedItem);
         }
     }
 }

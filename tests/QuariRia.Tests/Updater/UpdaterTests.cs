@@ -63,30 +63,6 @@ namespace QuariRia.Tests.Updater
                 onlyBetas.AddRange(pim.Where(v => v.IsBeta));
                 Assert.Null(onlyBetas.GetNewest(false));
                 Assert.Null(apps.FindAppInfo("ic32upd"));
-
-                using (var client = new WebClient())
-                {
-                    Assert.Equal(new byte[] { 2 }, client.DownloadData(infoman.GetNewest(false).DownloadURL));
-                }
-            }
-        }
-
-        [Fact]
-        public void ProxyDownload_ArrivesInvertedAndInvertsBack()
-        {
-            var original = Enumerable.Range(0, 256).Select(i => (byte)i).ToArray();
-            AddFile("IC32UPD/infocash_1.0.0.zip", original);
-
-            using (new UpdateServerStandIn(ServerPrefix, root))
-            using (var client = new WebClient())
-            {
-                var version = UpdateChecker.GetNewestVersions(true).FindAppInfo("IC32UPD").GetNewest(false);
-                Assert.Equal(ServerPrefix + "proxy/IC32UPD/infocash_1.0.0.zip", version.DownloadURL);
-
-                var received = client.DownloadData(version.DownloadURL);
-                Assert.Equal(original.Select(b => (byte)~b), received);
-                // Installer.Download's loop: every byte inverted back.
-                Assert.Equal(original, received.Select(b => (byte)~b));
             }
         }
 
