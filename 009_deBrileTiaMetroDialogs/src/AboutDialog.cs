@@ -59,11 +59,9 @@ namespace de.BrileTia.Metro.Dialogs
         }
 
         /// <summary>
-        /// The text of <see cref="NameResourceKey"/>, or the key when there is none.
+        /// The text of the name's resource key, or the key when there is none.
         /// </summary>
-        public override string Name => StringResourceLoader.Instance.FindString(NameResourceKey) ?? NameResourceKey;
-
-        public string NameResourceKey => NameText;
+        public override string Name => StringResourceLoader.Instance.FindString(NameText) ?? NameText;
 
         public static AboutAssemblyInfoFromAttribute<T> CreateWithNameFromResourceKey(T attribute, string nameResourceKey, Func<T, object> getValue)
         {

@@ -33,7 +33,7 @@ namespace de.BrileTia.Metro.Dialogs
     /// One column of a <see cref="TableResultDialog{T}"/>: a public property, captioned by its
     /// <see cref="LSDescriptionAttribute"/> or else its name.
     /// </summary>
-    public sealed class QuickViewColumn
+    internal sealed class QuickViewColumn
     {
         private QuickViewColumn(PropertyInfo property, bool isReadOnly)
         {

@@ -24,7 +24,7 @@ namespace de.BrileTia.Metro.Dialogs
 
         protected override bool AllowShowDialog => true;
 
-        public IReadOnlyList<QuickViewColumn> GetColumns() => QuickViewColumn.For(typeof(T), EnableEditOnColumns);
+        private IReadOnlyList<QuickViewColumn> GetColumns() => QuickViewColumn.For(typeof(T), EnableEditOnColumns);
 
         protected override MetroWindow GetDialogInstance()
         {

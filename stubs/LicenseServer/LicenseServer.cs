@@ -17,11 +17,6 @@ namespace Stubs.LicenseServer
         {
         }
 
-        /// <summary>
-        /// The number of requests answered so far.
-        /// </summary>
-        public int Requests { get; private set; }
-
         public static void Main(string[] args)
         {
             var prefix = args.Length > 0 ? args[0] : "http://127.0.0.1:48151/";
@@ -35,7 +30,7 @@ namespace Stubs.LicenseServer
         /// <summary>
         /// The answer to one request, by the request name after the '?'.
         /// </summary>
-        public static string Answer(string path, string request)
+        private static string Answer(string path, string request)
         {
             if (path != ApiPath)
             {
@@ -63,7 +58,6 @@ namespace Stubs.LicenseServer
                 reader.ReadToEnd();
             }
             var answer = Answer(context.Request.Url.AbsolutePath, context.Request.Url.Query.TrimStart('?'));
-            Requests++;
             var bytes = Encoding.UTF8.GetBytes(answer ?? "not found");
             context.Response.StatusCode = answer == null ? 404 : 200;
             context.Response.ContentType = "application/json; charset=utf-8";

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Linq;
-using System.Runtime.CompilerServices;
 
 namespace de.BrileTia.Core.Diagnostics
 {
@@ -9,11 +8,6 @@ namespace de.BrileTia.Core.Diagnostics
     /// </summary>
     public static class TraceSourceExtension
     {
-        public static void Enter(this TraceSource source, [CallerMemberName] string method = "")
-        {
-            source.TraceEvent(TraceEventType.Verbose, 0, "Enter " + method);
-        }
-
         public static void EnterArg(this TraceSource source, params object[] args)
         {
             source.TraceEvent(TraceEventType.Verbose, 0, "Enter (" + string.Join(", ", args.Select(a => a ?? "null")) + ")");

@@ -3,17 +3,15 @@ using System;
 namespace de.BrileTia.Core.Threading
 {
     /// <summary>
-    /// The state before and after one change of an <see cref="AtomicState{T}"/>.
+    /// One change of an <see cref="AtomicState{T}"/>; its handlers read the new state.
     /// </summary>
     public class StateChangedEventArgs<T> : EventArgs
     {
         public StateChangedEventArgs(T oldStatus, T newStatus)
         {
-            OldStatus = oldStatus;
             NewStatus = newStatus;
         }
 
         public T NewStatus { get; }
-        public T OldStatus { get; }
     }
 }

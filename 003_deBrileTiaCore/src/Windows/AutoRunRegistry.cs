@@ -15,7 +15,7 @@ namespace de.BrileTia.Core.Windows
     /// </summary>
     public class AutoRunRegistry
     {
-        public const string RunKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Run";
+        internal const string RunKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Run";
 
         public AutoRunRegistry(string executable, string arguments, AutoRunUserScope scope)
         {
@@ -24,13 +24,13 @@ namespace de.BrileTia.Core.Windows
             Scope = scope;
         }
 
-        public string Arguments { get; }
-        public string Executable { get; }
-        public AutoRunUserScope Scope { get; }
+        private string Arguments { get; }
+        private string Executable { get; }
+        private AutoRunUserScope Scope { get; }
 
-        public string Command => "\"" + Executable + "\"" + (string.IsNullOrEmpty(Arguments) ? string.Empty : " " + Arguments);
+        private string Command => "\"" + Executable + "\"" + (string.IsNullOrEmpty(Arguments) ? string.Empty : " " + Arguments);
 
-        public string ValueName => System.IO.Path.GetFileNameWithoutExtension(Executable);
+        private string ValueName => System.IO.Path.GetFileNameWithoutExtension(Executable);
 
         /// <summary>
         /// True when the entry starts this executable with these arguments; setting it writes or

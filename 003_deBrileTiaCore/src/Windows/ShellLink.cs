@@ -16,10 +16,6 @@ namespace de.BrileTia.Core.Windows
             try
             {
                 link.SetPath(target);
-                if (arguments != null)
-                {
-                    link.SetArguments(arguments);
-                }
                 link.SetWorkingDirectory(workingDirectory ?? System.IO.Path.GetDirectoryName(target));
                 ((IPersistFile)link).Save(linkPath, true);
             }

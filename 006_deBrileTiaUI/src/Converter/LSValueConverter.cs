@@ -5,14 +5,12 @@ using System.Windows.Data;
 namespace de.BrileTia.UI.Converter
 {
     /// <summary>
-    /// Base of the converters: one shared <see cref="Instance"/> per converter type, and a
-    /// ConvertBack that is not supported unless a converter overrides it.
+    /// Base of the converters, named with the converter's own type: a ConvertBack that is not
+    /// supported unless a converter overrides it.
     /// </summary>
     public abstract class LSValueConverter<T> : IValueConverter
         where T : class, new()
     {
-        public static T Instance { get; } = new T();
-
         public abstract object Convert(object value, Type targetType, object parameter, CultureInfo culture);
 
         public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

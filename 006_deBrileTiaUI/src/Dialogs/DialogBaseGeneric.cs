@@ -15,7 +15,7 @@ namespace de.BrileTia.UI.Dialogs
 	{
 		public IList<KeyAction> KeyActions { get; } = new List<KeyAction>();
 
-		public Window Owner { get; set; }
+		public Window Owner { get; }
 
 		public bool SaveWindowStates { get; set; }
 
@@ -23,10 +23,10 @@ namespace de.BrileTia.UI.Dialogs
 
 		public string Title { get; set; }
 
-		public bool Topmost { get; set; }
+		public bool Topmost { get; }
 
 		/// <summary>
-		/// The window of the last Show or ShowDialog, or null.
+		/// The window of the last ShowDialog, or null.
 		/// </summary>
 		public T Window { get; private set; }
 
@@ -46,18 +46,6 @@ namespace de.BrileTia.UI.Dialogs
 		}
 
 		/// <summary>
-		/// Shows the window without waiting for it.
-		/// </summary>
-		public void Show()
-		{
-			if (!this.AllowShow)
-			{
-				throw new InvalidOperationException($"{this.GetType()} can not be shown modeless!");
-			}
-			this.CreateWindow().Show();
-		}
-
-		/// <summary>
 		/// Shows the window modally: null or false when it was cancelled or closed, otherwise
 		/// <see cref="GetShowResult"/>.
 		/// </summary>
@@ -67,7 +55,8 @@ namespace de.BrileTia.UI.Dialogs
 			{
 				throw new InvalidOperationException($"{this.GetType()} can not be shown modal!");
 			}
-			var window = this.CreateWindow();
+			// The window applies the dialog's settings to itself (StandaloneMetroWindow).
+			var window = this.Window = this.GetDialogInstance();
 			var result = window.ShowDialog();
 			return result == true ? this.GetShowResult(window) : result;
 		}
@@ -77,13 +66,6 @@ namespace de.BrileTia.UI.Dialogs
 		protected virtual bool GetShowResult(T window)
 		{
 			return true;
-		}
-
-		private T CreateWindow()
-		{
-			this.Window = this.GetDialogInstance();
-			this.ApplyTo(this.Window);
-			return this.Window;
 		}
 	}
 }

@@ -2,7 +2,6 @@ namespace de.BrileTia.UI.Dialogs
 {
 	using System.Collections.Generic;
 	using System.Linq;
-	using System.Runtime.CompilerServices;
 	using System.Windows;
 	using System.Windows.Input;
 	using de.BrileTia.UI.SaveWindowState;
@@ -31,21 +30,12 @@ namespace de.BrileTia.UI.Dialogs
 
 	public static class DialogSettingsExtension
 	{
-		private static readonly ConditionalWeakTable<Window, IDialogSettings> applied = new ConditionalWeakTable<Window, IDialogSettings>();
-
 		/// <summary>
 		/// Gives <paramref name="window"/> the title (when set), topmost flag, start location,
-		/// owner, key actions and saved states of <paramref name="settings"/>; a window gets them
-		/// once, however often this is called.
+		/// owner, key actions and saved states of <paramref name="settings"/>.
 		/// </summary>
 		public static void ApplyTo(this IDialogSettings settings, Window window)
 		{
-			if (settings == null || applied.TryGetValue(window, out _))
-			{
-				return;
-			}
-			applied.Add(window, settings);
-
 			if (settings.Title != null)
 			{
 				window.Title = settings.Title;

@@ -18,7 +18,7 @@ namespace de.BrileTia.Core.UI.Dialogs
         /// <summary>
         /// The separator that '\0' stands for.
         /// </summary>
-        public const char DefaultSeparator = ';';
+        private const char DefaultSeparator = ';';
 
         /// <summary>
         /// One column per public readable property of <typeparamref name="T"/>.
@@ -37,7 +37,7 @@ namespace de.BrileTia.Core.UI.Dialogs
             return AskAndWrite(writer => WriteMappable(writer, items, separator));
         }
 
-        public static void Write<T>(TextWriter writer, IEnumerable<T> items, char separator)
+        internal static void Write<T>(TextWriter writer, IEnumerable<T> items, char separator)
         {
             var properties = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
                                       .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
@@ -45,7 +45,7 @@ namespace de.BrileTia.Core.UI.Dialogs
             WriteRows(writer, properties.Select(p => p.Name), items.Select(i => properties.Select(p => p.GetValue(i))), separator);
         }
 
-        public static void WriteMappable<T>(TextWriter writer, IEnumerable<T> items, char separator) where T : IMappable
+        internal static void WriteMappable<T>(TextWriter writer, IEnumerable<T> items, char separator) where T : IMappable
         {
             var rows = items.Select(i => i.GetValues()).ToList();
             var columns = rows.SelectMany(r => r.Keys).Distinct().ToList();
