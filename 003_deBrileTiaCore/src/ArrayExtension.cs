@@ -1,4 +1,3 @@
-// In the root namespace, so that every part sees it without a using.
 namespace de.BrileTia
 {
     public static class ArrayExtension

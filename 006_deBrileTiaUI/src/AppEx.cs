@@ -4,7 +4,7 @@ using System.Windows;
 namespace de.BrileTia.UI
 {
     /// <summary>
-    /// Application base that finds the program's texts in its resources. It has no Main of its own.
+    /// Application base that finds the program's texts in its resources.
     /// </summary>
     public class AppEx : Application
     {

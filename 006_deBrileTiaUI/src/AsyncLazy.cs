@@ -14,20 +14,20 @@ namespace de.BrileTia.UI
     public abstract class AsyncLazyBase<T> : NotifyBase, IAsyncLazy<T>
     {
         private readonly object sync = new object();
-        private T item;
-        private bool isLoading;
-        private bool itemIsLoaded;
+        private T _Item;
+        private bool _IsLoading;
+        private bool _ItemIsLoaded;
 
         public event LSValueEventHandler<IIsLoading, bool> IsLoadingChanged;
 
         public bool CanClear
         {
-            get { lock (sync) { return itemIsLoaded; } }
+            get { lock (this.sync) { return this._ItemIsLoaded; } }
         }
 
         public bool IsLoading
         {
-            get { lock (sync) { return isLoading; } }
+            get { lock (this.sync) { return this._IsLoading; } }
         }
 
         /// <summary>
@@ -37,14 +37,14 @@ namespace de.BrileTia.UI
         {
             get
             {
-                lock (sync)
+                lock (this.sync)
                 {
-                    if (!itemIsLoaded && !isLoading)
+                    if (!this._ItemIsLoaded && !this._IsLoading)
                     {
-                        isLoading = true;
-                        Task.Run(() => LoadInBackground());
+                        this._IsLoading = true;
+                        Task.Run(() => this.LoadInBackground());
                     }
-                    return item;
+                    return this._Item;
                 }
             }
         }
@@ -53,7 +53,7 @@ namespace de.BrileTia.UI
 
         public bool ItemIsLoaded
         {
-            get { lock (sync) { return itemIsLoaded; } }
+            get { lock (this.sync) { return this._ItemIsLoaded; } }
         }
 
         /// <summary>
@@ -63,51 +63,51 @@ namespace de.BrileTia.UI
 
         public void Clear()
         {
-            lock (sync)
+            lock (this.sync)
             {
-                if (!itemIsLoaded)
+                if (!this._ItemIsLoaded)
                 {
                     return;
                 }
-                itemIsLoaded = false;
-                item = default(T);
+                this._ItemIsLoaded = false;
+                this._Item = default(T);
             }
-            RaisePropertyChanged(nameof(ItemIsLoaded));
-            RaisePropertyChanged(nameof(CanClear));
-            RaisePropertyChanged(nameof(Item));
-            RaisePropertyChanged(nameof(Value));
+            this.RaisePropertyChanged(nameof(ItemIsLoaded));
+            this.RaisePropertyChanged(nameof(CanClear));
+            this.RaisePropertyChanged(nameof(Item));
+            this.RaisePropertyChanged(nameof(Value));
         }
 
         protected abstract T Load();
 
         private void LoadInBackground()
         {
-            RaiseIsLoadingChanged(true);
+            this.RaiseIsLoadingChanged(true);
             T loaded = default(T);
             try
             {
-                loaded = Load();
+                loaded = this.Load();
             }
             catch (Exception ex)
             {
                 Trace.TraceWarning(GetType() + " could not load: " + ex.ToDetailedString());
             }
-            lock (sync)
+            lock (this.sync)
             {
-                item = loaded;
-                itemIsLoaded = true;
-                isLoading = false;
+                this._Item = loaded;
+                this._ItemIsLoaded = true;
+                this._IsLoading = false;
             }
-            RaisePropertyChanged(nameof(Item));
-            RaisePropertyChanged(nameof(Value));
-            RaisePropertyChanged(nameof(ItemIsLoaded));
-            RaisePropertyChanged(nameof(CanClear));
-            RaiseIsLoadingChanged(false);
+            this.RaisePropertyChanged(nameof(Item));
+            this.RaisePropertyChanged(nameof(Value));
+            this.RaisePropertyChanged(nameof(ItemIsLoaded));
+            this.RaisePropertyChanged(nameof(CanClear));
+            this.RaiseIsLoadingChanged(false);
         }
 
         private void RaiseIsLoadingChanged(bool value)
         {
-            RaisePropertyChanged(nameof(IsLoading));
+            this.RaisePropertyChanged(nameof(IsLoading));
             IsLoadingChanged?.Invoke(this, value);
         }
     }
@@ -121,6 +121,6 @@ namespace de.BrileTia.UI
             this.loader = loader ?? throw new ArgumentNullException(nameof(loader));
         }
 
-        protected override T Load() => loader();
+        protected override T Load() => this.loader();
     }
 }

@@ -25,16 +25,16 @@ namespace de.BrileTia.UI
     public abstract class SearchableItemsList<T, TSelectedValue> : NotifyBase, ISearchableItemsList, IItemsList<T, TSelectedValue>
     {
         private readonly object sync = new object();
-        private ObservableCollection<T> items;
+        private ObservableCollection<T> _Items;
         private CancellationTokenSource loading;
-        private string searchText;
-        private T selectedItem;
+        private string _SearchText;
+        private T _SelectedItem;
 
         public event LSValueEventHandler<IIsLoading, bool> IsLoadingChanged;
 
         public bool IsLoading
         {
-            get { lock (sync) { return loading != null; } }
+            get { lock (this.sync) { return this.loading != null; } }
         }
 
         /// <summary>
@@ -45,39 +45,39 @@ namespace de.BrileTia.UI
             get
             {
                 CancellationTokenSource started = null;
-                lock (sync)
+                lock (this.sync)
                 {
-                    if (items == null && loading == null)
+                    if (this._Items == null && this.loading == null)
                     {
-                        started = loading = new CancellationTokenSource();
+                        started = this.loading = new CancellationTokenSource();
                     }
                 }
                 if (started != null)
                 {
-                    RaiseIsLoadingChanged(true);
+                    this.RaiseIsLoadingChanged(true);
                     var token = started.Token;
-                    Task.Run(() => Load(started, token));
+                    Task.Run(() => this.Load(started, token));
                 }
-                lock (sync)
+                lock (this.sync)
                 {
-                    return items;
+                    return this._Items;
                 }
             }
             set
             {
                 CancellationTokenSource cancelled;
-                lock (sync)
+                lock (this.sync)
                 {
-                    cancelled = loading;
-                    loading = null;
-                    items = value;
+                    cancelled = this.loading;
+                    this.loading = null;
+                    this._Items = value;
                 }
                 if (cancelled != null)
                 {
                     cancelled.Cancel();
-                    RaiseIsLoadingChanged(false);
+                    this.RaiseIsLoadingChanged(false);
                 }
-                RaisePropertyChanged(nameof(Items));
+                this.RaisePropertyChanged(nameof(Items));
             }
         }
 
@@ -87,26 +87,26 @@ namespace de.BrileTia.UI
 
         public string SearchText
         {
-            get => searchText;
+            get => this._SearchText;
             set
             {
-                if (searchText == value)
+                if (this._SearchText == value)
                 {
                     return;
                 }
-                searchText = value;
-                RaisePropertyChanged(nameof(SearchText));
-                Items = null;
+                this._SearchText = value;
+                this.RaisePropertyChanged(nameof(SearchText));
+                this.Items = null;
             }
         }
 
         public T SelectedItem
         {
-            get => selectedItem;
+            get => this._SelectedItem;
             set
             {
-                selectedItem = value;
-                RaisePropertyChanged(nameof(SelectedItem));
+                this._SelectedItem = value;
+                this.RaisePropertyChanged(nameof(SelectedItem));
             }
         }
 
@@ -128,36 +128,36 @@ namespace de.BrileTia.UI
             Exception error = null;
             try
             {
-                loaded = LoadItems(token, out _);
+                loaded = this.LoadItems(token, out _);
             }
             catch (Exception ex)
             {
                 error = ex;
             }
-            lock (sync)
+            lock (this.sync)
             {
-                if (token.IsCancellationRequested || loading != source)
+                if (token.IsCancellationRequested || this.loading != source)
                 {
                     return;
                 }
-                loading = null;
-                items = loaded ?? new ObservableCollection<T>();
+                this.loading = null;
+                this._Items = loaded ?? new ObservableCollection<T>();
             }
-            RaisePropertyChanged(nameof(Items));
-            RaiseIsLoadingChanged(false);
+            this.RaisePropertyChanged(nameof(Items));
+            this.RaiseIsLoadingChanged(false);
             if (error != null)
             {
-                OnLoadError(error);
+                this.OnLoadError(error);
             }
             else
             {
-                OnLoaded(loaded);
+                this.OnLoaded(loaded);
             }
         }
 
         private void RaiseIsLoadingChanged(bool value)
         {
-            RaisePropertyChanged(nameof(IsLoading));
+            this.RaisePropertyChanged(nameof(IsLoading));
             IsLoadingChanged?.Invoke(this, value);
         }
     }

@@ -30,11 +30,11 @@ namespace de.BrileTia.Metro.Dialogs
     {
         public AboutAssemblyInfo(string name, object value)
         {
-            NameText = name;
-            Value = value;
+            this.NameText = name;
+            this.Value = value;
         }
 
-        public virtual string Name => NameText;
+        public virtual string Name => this.NameText;
 
         public object Value { get; }
 
@@ -61,7 +61,7 @@ namespace de.BrileTia.Metro.Dialogs
         /// <summary>
         /// The text of the name's resource key, or the key when there is none.
         /// </summary>
-        public override string Name => StringResourceLoader.Instance.FindString(NameText) ?? NameText;
+        public override string Name => StringResourceLoader.Instance.FindString(this.NameText) ?? this.NameText;
 
         public static AboutAssemblyInfoFromAttribute<T> CreateWithNameFromResourceKey(T attribute, string nameResourceKey, Func<T, object> getValue)
         {
@@ -86,7 +86,7 @@ namespace de.BrileTia.Metro.Dialogs
     {
         public AboutAssemblyLicenseFromURI(Uri uri)
         {
-            Uri = uri;
+            this.Uri = uri;
         }
 
         public Uri Uri { get; }
@@ -97,7 +97,7 @@ namespace de.BrileTia.Metro.Dialogs
         {
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
             {
-                return client.DownloadString(Uri);
+                return client.DownloadString(this.Uri);
             }
         }
     }
@@ -109,8 +109,8 @@ namespace de.BrileTia.Metro.Dialogs
     {
         public AboutDialog()
         {
-            Title = StringResourceLoader.Instance.FindString("about");
-            Libraries = new AsyncLazy<IEnumerable<IAboutAssembly>>(LoadLibraries);
+            this.Title = StringResourceLoader.Instance.FindString("about");
+            this.Libraries = new AsyncLazy<IEnumerable<IAboutAssembly>>(LoadLibraries);
         }
 
         public AsyncLazy<IEnumerable<IAboutAssembly>> Libraries { get; }

@@ -16,29 +16,29 @@ namespace de.BrileTia.Metro.Dialogs
             string okCaption, string cancelCaption, string noCaption, string yesCaption)
             : base(settings)
         {
-            InitializeComponent();
-            text.Text = message;
+            this.InitializeComponent();
+            this.text.Text = message;
 
             var hasYesNo = button == MessageBoxButton.YesNo || button == MessageBoxButton.YesNoCancel;
             var hasCancel = button == MessageBoxButton.OKCancel || button == MessageBoxButton.YesNoCancel;
-            Setup(yesButton, hasYesNo, yesCaption ?? Loader.FindString("yes"), MessageBoxResult.Yes);
-            Setup(noButton, hasYesNo, noCaption ?? Loader.FindString("no"), MessageBoxResult.No);
-            Setup(okButton, !hasYesNo, okCaption ?? Loader.FindString("ok"), MessageBoxResult.OK);
-            Setup(cancelButton, hasCancel, cancelCaption ?? Loader.FindString("cancel"), MessageBoxResult.Cancel);
-            (hasYesNo ? yesButton : okButton).IsDefault = true;
-            cancelButton.IsCancel = hasCancel;
+            Setup(this.yesButton, hasYesNo, yesCaption ?? this.Loader.FindString("yes"), MessageBoxResult.Yes);
+            Setup(this.noButton, hasYesNo, noCaption ?? this.Loader.FindString("no"), MessageBoxResult.No);
+            Setup(this.okButton, !hasYesNo, okCaption ?? this.Loader.FindString("ok"), MessageBoxResult.OK);
+            Setup(this.cancelButton, hasCancel, cancelCaption ?? this.Loader.FindString("cancel"), MessageBoxResult.Cancel);
+            (hasYesNo ? this.yesButton : this.okButton).IsDefault = true;
+            this.cancelButton.IsCancel = hasCancel;
 
             // Closing without a button gives what the system message box gives.
-            Result = hasCancel ? MessageBoxResult.Cancel : hasYesNo ? MessageBoxResult.No : MessageBoxResult.OK;
+            this.Result = hasCancel ? MessageBoxResult.Cancel : hasYesNo ? MessageBoxResult.No : MessageBoxResult.OK;
 
             var icon = GetIcon(messageImage);
             if (icon != null)
             {
-                image.Source = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                this.image.Source = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             }
             else
             {
-                image.Visibility = Visibility.Collapsed;
+                this.image.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -65,8 +65,8 @@ namespace de.BrileTia.Metro.Dialogs
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            Result = (MessageBoxResult)((Button)sender).Tag;
-            SetDialogResultOrClose(true);
+            this.Result = (MessageBoxResult)((Button)sender).Tag;
+            this.SetDialogResultOrClose(true);
         }
     }
 }

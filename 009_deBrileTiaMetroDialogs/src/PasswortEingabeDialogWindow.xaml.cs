@@ -10,14 +10,14 @@ namespace de.BrileTia.Metro.Dialogs
     {
         public PasswortEingabeDialogWindow(IDialogSettings settings) : base(settings)
         {
-            InitializeComponent();
+            this.InitializeComponent();
         }
 
-        public string Password => password.Password;
+        public string Password => this.password.Password;
 
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
-            SetDialogResultOrClose(true);
+            this.SetDialogResultOrClose(true);
         }
     }
 }

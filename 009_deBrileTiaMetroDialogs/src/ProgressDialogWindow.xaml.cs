@@ -15,13 +15,13 @@ namespace de.BrileTia.Metro.Dialogs
         public ProgressDialogWindow(IDialogSettings settings, ProgressDialog progress) : base(settings)
         {
             this.progress = progress;
-            DataContext = progress;
-            InitializeComponent();
-            Loaded += (s, e) =>
+            this.DataContext = progress;
+            this.InitializeComponent();
+            this.Loaded += (s, e) =>
             {
-                if (CloseRequested)
+                if (this.CloseRequested)
                 {
-                    Close();
+                    this.Close();
                 }
             };
         }
@@ -30,17 +30,17 @@ namespace de.BrileTia.Metro.Dialogs
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            e.Cancel = !CloseRequested && !progress.CanCancel;
-            if (!e.Cancel && !CloseRequested)
+            e.Cancel = !this.CloseRequested && !this.progress.CanCancel;
+            if (!e.Cancel && !this.CloseRequested)
             {
-                progress.Cancel();
+                this.progress.Cancel();
             }
             base.OnClosing(e);
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            Close();
+            this.Close();
         }
     }
 }

@@ -11,9 +11,9 @@ namespace de.BrileTia.Metro.Dialogs
     public sealed class SplashScreen
     {
         private readonly object sync = new object();
-        private string infoText;
-        private string mainText;
-        private string secondaryText;
+        private string _InfoText;
+        private string _MainText;
+        private string _SecondaryText;
         private SplashScreenWindow window;
 
         private SplashScreen()
@@ -24,29 +24,29 @@ namespace de.BrileTia.Metro.Dialogs
 
         public string InfoText
         {
-            get => infoText;
-            set { infoText = value; Update(); }
+            get => this._InfoText;
+            set { this._InfoText = value; this.Update(); }
         }
 
         public string MainText
         {
-            get => mainText;
-            set { mainText = value; Update(); }
+            get => this._MainText;
+            set { this._MainText = value; this.Update(); }
         }
 
         public string SecondaryText
         {
-            get => secondaryText;
-            set { secondaryText = value; Update(); }
+            get => this._SecondaryText;
+            set { this._SecondaryText = value; this.Update(); }
         }
 
         public void Close()
         {
             SplashScreenWindow shown;
-            lock (sync)
+            lock (this.sync)
             {
-                shown = window;
-                window = null;
+                shown = this.window;
+                this.window = null;
             }
             shown?.Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -60,9 +60,9 @@ namespace de.BrileTia.Metro.Dialogs
         /// </summary>
         public void Show()
         {
-            lock (sync)
+            lock (this.sync)
             {
-                if (window != null)
+                if (this.window != null)
                 {
                     return;
                 }
@@ -71,11 +71,11 @@ namespace de.BrileTia.Metro.Dialogs
             var thread = new Thread(() =>
             {
                 var created = new SplashScreenWindow();
-                lock (sync)
+                lock (this.sync)
                 {
-                    window = created;
+                    this.window = created;
                 }
-                created.SetTexts(mainText, secondaryText, infoText);
+                created.SetTexts(this._MainText, this._SecondaryText, this._InfoText);
                 created.Show();
                 shown.Set();
                 Dispatcher.Run();
@@ -92,11 +92,11 @@ namespace de.BrileTia.Metro.Dialogs
         private void Update()
         {
             SplashScreenWindow shown;
-            lock (sync)
+            lock (this.sync)
             {
-                shown = window;
+                shown = this.window;
             }
-            shown?.Dispatcher.BeginInvoke(new Action(() => shown.SetTexts(mainText, secondaryText, infoText)));
+            shown?.Dispatcher.BeginInvoke(new Action(() => shown.SetTexts(this._MainText, this._SecondaryText, this._InfoText)));
         }
     }
 }

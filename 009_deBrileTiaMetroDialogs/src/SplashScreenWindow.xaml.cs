@@ -6,14 +6,14 @@ namespace de.BrileTia.Metro.Dialogs
     {
         public SplashScreenWindow()
         {
-            InitializeComponent();
+            this.InitializeComponent();
         }
 
         public void SetTexts(string main, string secondary, string info)
         {
-            mainText.Text = main;
-            secondaryText.Text = secondary;
-            infoText.Text = info;
+            this.mainText.Text = main;
+            this.secondaryText.Text = secondary;
+            this.infoText.Text = info;
         }
     }
 }

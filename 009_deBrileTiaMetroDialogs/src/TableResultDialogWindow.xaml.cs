@@ -16,7 +16,7 @@ namespace de.BrileTia.Metro.Dialogs
         public TableResultDialogWindow(IDialogSettings settings, IEnumerable items, IEnumerable<QuickViewColumn> columns, bool showOkayCancelButtons)
             : base(settings)
         {
-            InitializeComponent();
+            this.InitializeComponent();
             foreach (var column in columns)
             {
                 var binding = new Binding(column.Property.Name)
@@ -30,18 +30,18 @@ namespace de.BrileTia.Metro.Dialogs
                 gridColumn.Header = column.Caption;
                 gridColumn.Binding = binding;
                 gridColumn.IsReadOnly = column.IsReadOnly;
-                grid.Columns.Add(gridColumn);
+                this.grid.Columns.Add(gridColumn);
             }
-            grid.ItemsSource = items;
+            this.grid.ItemsSource = items;
 
-            okButton.Visibility = cancelButton.Visibility = showOkayCancelButtons ? Visibility.Visible : Visibility.Collapsed;
-            closeButton.Visibility = showOkayCancelButtons ? Visibility.Collapsed : Visibility.Visible;
+            this.okButton.Visibility = this.cancelButton.Visibility = showOkayCancelButtons ? Visibility.Visible : Visibility.Collapsed;
+            this.closeButton.Visibility = showOkayCancelButtons ? Visibility.Collapsed : Visibility.Visible;
         }
 
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
-            grid.CommitEdit(DataGridEditingUnit.Row, true);
-            SetDialogResultOrClose(true);
+            this.grid.CommitEdit(DataGridEditingUnit.Row, true);
+            this.SetDialogResultOrClose(true);
         }
     }
 }

@@ -17,20 +17,16 @@ namespace de.BrileTia.Core.Windows
     {
         internal const string RunKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Run";
 
+        private readonly string command;
+        private readonly RegistryKey root;
+        private readonly string valueName;
+
         public AutoRunRegistry(string executable, string arguments, AutoRunUserScope scope)
         {
-            Executable = executable;
-            Arguments = arguments;
-            Scope = scope;
+            this.command = "\"" + executable + "\"" + (string.IsNullOrEmpty(arguments) ? string.Empty : " " + arguments);
+            this.valueName = System.IO.Path.GetFileNameWithoutExtension(executable);
+            this.root = scope == AutoRunUserScope.LocalMachine ? Registry.LocalMachine : Registry.CurrentUser;
         }
-
-        private string Arguments { get; }
-        private string Executable { get; }
-        private AutoRunUserScope Scope { get; }
-
-        private string Command => "\"" + Executable + "\"" + (string.IsNullOrEmpty(Arguments) ? string.Empty : " " + Arguments);
-
-        private string ValueName => System.IO.Path.GetFileNameWithoutExtension(Executable);
 
         /// <summary>
         /// True when the entry starts this executable with these arguments; setting it writes or
@@ -40,27 +36,25 @@ namespace de.BrileTia.Core.Windows
         {
             get
             {
-                using (var key = Root.OpenSubKey(RunKeyPath))
+                using (var key = this.root.OpenSubKey(RunKeyPath))
                 {
-                    return string.Equals(key?.GetValue(ValueName) as string, Command, StringComparison.OrdinalIgnoreCase);
+                    return string.Equals(key?.GetValue(this.valueName) as string, this.command, StringComparison.OrdinalIgnoreCase);
                 }
             }
             set
             {
-                using (var key = Root.CreateSubKey(RunKeyPath))
+                using (var key = this.root.CreateSubKey(RunKeyPath))
                 {
                     if (value)
                     {
-                        key.SetValue(ValueName, Command, RegistryValueKind.String);
+                        key.SetValue(this.valueName, this.command, RegistryValueKind.String);
                     }
-                    else if (key.GetValue(ValueName) != null)
+                    else if (key.GetValue(this.valueName) != null)
                     {
-                        key.DeleteValue(ValueName);
+                        key.DeleteValue(this.valueName);
                     }
                 }
             }
         }
-
-        private RegistryKey Root => Scope == AutoRunUserScope.LocalMachine ? Registry.LocalMachine : Registry.CurrentUser;
     }
 }

@@ -39,9 +39,8 @@ namespace de.BrileTia.Registrierung.Metro
         }
 
         /// <summary>
-        /// Checks the registration with the licence server. No registration window is part of this
-        /// program, so <paramref name="allowRegistration"/> cannot open one: an unregistered
-        /// machine gets <see cref="Status.NoAccess"/>.
+        /// Checks the registration with the licence server; an unregistered machine gets
+        /// <see cref="Status.NoAccess"/>. <paramref name="allowRegistration"/> opens no window.
         /// </summary>
         public static StatusResponse RegistrierungPruefenUndNotfallsRegistrieren(IRegForm form, bool allowRegistration)
         {

@@ -9,8 +9,8 @@ namespace QuariRia.Properties
     /// </summary>
     internal static class Resources
     {
-        private static Icon appIcon;
-        private static string selfinstallBat;
+        private static Icon _AppIcon;
+        private static string _selfinstall_bat;
 
         /// <summary>
         /// The version of this build.
@@ -20,7 +20,7 @@ namespace QuariRia.Properties
         /// <summary>
         /// The tray icon.
         /// </summary>
-        public static Icon AppIcon => appIcon ?? (appIcon = new Icon(Open("QuariRia.Resources.AppIcon.ico")));
+        public static Icon AppIcon => _AppIcon ?? (_AppIcon = new Icon(Open("QuariRia.Resources.AppIcon.ico")));
 
         /// <summary>
         /// The script that finishes the updater's update of itself (see Installer.SelfInstall).
@@ -29,14 +29,14 @@ namespace QuariRia.Properties
         {
             get
             {
-                if (selfinstallBat == null)
+                if (_selfinstall_bat == null)
                 {
                     using (var reader = new StreamReader(Open("QuariRia.Resources.selfinstall.bat")))
                     {
-                        selfinstallBat = reader.ReadToEnd();
+                        _selfinstall_bat = reader.ReadToEnd();
                     }
                 }
-                return selfinstallBat;
+                return _selfinstall_bat;
             }
         }
 
