@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using de.BrileTia.Core.Diagnostics;
@@ -198,8 +199,9 @@ namespace de.BrileTia.Core.Collection
                     if (cancellationToken != null)
                     {
                         // Cancellation only marks the waiter canceled; it stays queued and Release
-                        // skips it when dequeued.
-                        cancellationToken.Value.Register(() => tcs.TrySetCanceled());
+                        // skips it when dequeued. The registration ends with the wait.
+                        var registration = cancellationToken.Value.Register(() => tcs.TrySetCanceled());
+                        tcs.Task.ContinueWith(t => registration.Dispose(), TaskContinuationOptions.ExecuteSynchronously);
                     }
                     taskWaitQueue.Enqueue(tcs);
                     TraceSource.ExitReturn(tcs, "No unused items! Adding task to queue!");
@@ -275,7 +277,9 @@ namespace de.BrileTia.Core.Collection
                     }
                     else
                     {
-                        unusedPoolItems.Enqueue(item);
+                        // Read again under the lock: a Dispose that began meanwhile has cleared
+                        // the queue.
+                        if (!isDisposed) { unusedPoolItems.Enqueue(item); }
                         completionSource = null;
                         releaseActionType = ReleaseActionType.AddedToPool;
                         TraceSource.TraceInformation("No waiting tasks! Adding to pool!");
@@ -380,7 +384,7 @@ namespace de.BrileTia.Core.Collection
                 var poolItemHandle = GetPoolItemHandleInstance();
                 if (poolItemHandle == null)
                 {
-                    throw new NullReferenceException(GetType().GetMethod(nameof(GetPoolItemHandleInstance)).DeclaringType.FullName + "." + nameof(GetPoolItemHandleInstance) + "() returned null!");
+                    throw new NullReferenceException(GetType().GetMethod(nameof(GetPoolItemHandleInstance), BindingFlags.Instance | BindingFlags.NonPublic).DeclaringType.FullName + "." + nameof(GetPoolItemHandleInstance) + "() returned null!");
                 }
 
                 // Release is passed as the callback, so releasing the handle routes the item back
@@ -401,7 +405,12 @@ namespace de.BrileTia.Core.Collection
             try
             {
                 var poolItemHandle = MakePoolItemHandle(poolItem);
-                completionSource.SetResult(poolItemHandle);
+                // A waiter canceled since Release dequeued it takes no item: the handle gives it
+                // back to the next waiter or the pool.
+                if (!completionSource.TrySetResult(poolItemHandle))
+                {
+                    poolItemHandle.Dispose();
+                }
             }
             finally
             {

@@ -293,12 +293,20 @@ namespace de.BrileTia.Core.Collection
                     var oldInternalCollection = this.internalCollection;
                     // Swapped for an empty list before the hooks run, so hooks already see the
                     // cleared state; items remaining in the watched collection after a reset are
-                    // not re-added.
+                    // then added again.
                     this.internalCollection = new List<T>();
 
                     foreach (var oldItem in oldInternalCollection)
                     {
                         this.OnItemRemoved(oldItem);
+                    }
+
+                    foreach (var watchedItem in this.WatchedCollection)
+                    {
+                        var item = this.CreateItem(watchedItem);
+
+                        this.internalCollection.Add(item);
+                        this.OnItemAdded(watchedItem, item);
                     }
 
                     this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));

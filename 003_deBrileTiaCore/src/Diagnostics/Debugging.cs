@@ -54,27 +54,32 @@ namespace de.BrileTia.Core.Diagnostics
             }
 
             bool result;
-            // FileMode.Create truncates any existing file, and FileShare.None keeps other openers
-            // out until the dump has been written.
-            using (FileStream stream = new FileStream(file, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+            try
             {
-                // The raw handle is only valid inside this using block, so the call must complete
-                // before the stream is disposed.
-                result = NativeMethods.MiniDumpWriteDump(
-                    process.Handle,
-                    process.Id,
-                    stream.SafeFileHandle.DangerousGetHandle(),
-                    Enums.MINIDUMP_TYPE.MiniDumpWithFullMemory,
-                    exceptionBytes,
-                    IntPtr.Zero,
-                    IntPtr.Zero
-                );
+                // FileMode.Create truncates any existing file, and FileShare.None keeps other openers
+                // out until the dump has been written.
+                using (FileStream stream = new FileStream(file, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
+                {
+                    // The raw handle is only valid inside this using block, so the call must complete
+                    // before the stream is disposed.
+                    result = NativeMethods.MiniDumpWriteDump(
+                        process.Handle,
+                        process.Id,
+                        stream.SafeFileHandle.DangerousGetHandle(),
+                        Enums.MINIDUMP_TYPE.MiniDumpWithFullMemory,
+                        exceptionBytes,
+                        IntPtr.Zero,
+                        IntPtr.Zero
+                    );
+                }
             }
-
-            // If an exception is thrown between allocation and this point, the block is not freed.
-            if (exceptionBytes != IntPtr.Zero)
+            finally
             {
-                Marshal.FreeHGlobal(exceptionBytes);
+                // The block is freed also when opening the file or writing the dump throws.
+                if (exceptionBytes != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(exceptionBytes);
+                }
             }
             return result;
         }

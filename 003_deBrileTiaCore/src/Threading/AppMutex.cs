@@ -41,7 +41,7 @@ namespace de.BrileTia.Core.Threading
                 PipeOptions.Asynchronous
             );
 
-            // The returned result is kept so that Dispose can end a pending wait for a connection.
+            // Dispose closes the pipe, which ends this pending wait for a connection.
             pipeWaitforConnectionResult = pipeServer.BeginWaitForConnection(pipe_Connected, null);
         }
 
@@ -110,18 +110,20 @@ namespace de.BrileTia.Core.Threading
         {
             if (!disposedValue)
             {
+                disposedValue = true;
                 if (disposing)
                 {
                     mutex.Dispose();
-                    if (pipeWaitforConnectionResult != null) { pipeServer.EndWaitForConnection(pipeWaitforConnectionResult); }
-                    if (pipeReadResult != null) { pipeServer.EndRead(pipeReadResult); }
+                    // Closing the pipe ends a pending wait or read; their callbacks see
+                    // disposedValue and stop.
+                    pipeServer?.Dispose();
                 }
-                disposedValue = true;
             }
         }
 
         private void pipe_Connected(IAsyncResult ar)
         {
+            if (disposedValue) { return; }
             pipeServer.EndWaitForConnection(ar);
             pipeWaitforConnectionResult = null;
             var state = new ReadState { buffer = new byte[0xFF9], message = new MemoryStream() };
@@ -138,6 +140,7 @@ namespace de.BrileTia.Core.Threading
 
         private void pipe_Receive(IAsyncResult ar)
         {
+            if (disposedValue) { return; }
             var state = (ReadState)ar.AsyncState;
             var c = pipeServer.EndRead(ar);
             bool msgend = false;
@@ -164,8 +167,9 @@ namespace de.BrileTia.Core.Threading
             }
 
             // Reading continues while the client stays connected, so a message split over several
-            // writes is assembled in the same MemoryStream.
-            if (pipeServer.IsConnected) { pipeReadResult = pipeServer.BeginRead(state.buffer, 0, state.buffer.Length, pipe_Receive, state); }
+            // writes is assembled in the same MemoryStream. After the end of a message the next
+            // client's reads start in pipe_Connected.
+            if (!msgend && pipeServer.IsConnected) { pipeReadResult = pipeServer.BeginRead(state.buffer, 0, state.buffer.Length, pipe_Receive, state); }
         }
     }
 }

@@ -87,9 +87,9 @@ namespace de.BrileTia.Core.Threading
             #endregion
 
 
-            // The event starts signaled, so the first wait in the coordinator loop returns
-            // immediately instead of waiting for a timeout.
-            coordinatorWaitHandle = new AutoResetEvent(true);
+            // The event starts unsignaled, so the first wait in the coordinator loop lasts the
+            // initial delay unless work is added or a worker released first.
+            coordinatorWaitHandle = new AutoResetEvent(false);
 
             coordinatorThread = new Thread(CoordinatorEntry);
             coordinatorThread.Name = ThreadNamePrefix + "Coordinator";
@@ -131,7 +131,7 @@ namespace de.BrileTia.Core.Threading
             // coordinator can find it through TryGetNextWorkItem.
             SaveWorkItemToStorage(item);
 
-            TraceSource.TraceInformation("Added " + item, Thread.CurrentThread.Name ?? Thread.CurrentThread.ManagedThreadId.ToString());
+            TraceSource.TraceInformation("{0}: Added {1}", Thread.CurrentThread.Name ?? Thread.CurrentThread.ManagedThreadId.ToString(), item);
 
             coordinatorWaitHandle.Set();
         }
@@ -293,7 +293,7 @@ namespace de.BrileTia.Core.Threading
             state.CompareExchange(BackgroundQueueState.NotStarted, BackgroundQueueState.Starting);
             // The queue counts as Running only after every worker thread has reached Running.
             ExecuteOnAllWorkers(w => w.StartAsync());
-            state.CompareExchange(BackgroundQueueState.Starting, BackgroundQueueState.Running);
+            state.CompareExchange(BackgroundQueueState.Starting, BackgroundQueueState.FirstRun);
             #region coordinator loop
             while (true)
             {
@@ -321,7 +321,7 @@ namespace de.BrileTia.Core.Threading
                     // next pass run at once for any remaining work.
                     if (TryGetNextWorkItem(out IWorkItem work) && work != null)
                     {
-                        TraceSource.TraceInformation("{0}: Found work! " + work?.ToString(), coordinatorThread.Name);
+                        TraceSource.TraceInformation("{0}: Found work! {1}", coordinatorThread.Name, work);
                         TraceSource.TraceInformation("{0}: Starting worker...", coordinatorThread.Name);
                         // The pool handle reserves the worker. Disposing the handle when the work
                         // is cleared returns the worker and raises Released.

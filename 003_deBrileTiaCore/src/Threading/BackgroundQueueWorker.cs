@@ -127,9 +127,9 @@ namespace de.BrileTia.Core.Threading
             // The wait is registered before the thread is woken, so its change to Stopped cannot
             // be missed.
             var stoppedTask = state.WaitForStateAsync(BackgroundQueueWorkerState.Stopped);
-            // Pending work is cleared and its progress canceled, so a running item can see
-            // IsCanceled and the thread can reach the stop check.
-            ClearWork();
+            // The progress of running work is canceled, so the item can see IsCanceled and the
+            // thread can reach the stop check; the thread clears the work once the item returned.
+            CurrentProgress?.Cancel();
             waitHandle.Set();
             return stoppedTask;
         }
@@ -148,6 +148,8 @@ namespace de.BrileTia.Core.Threading
                 spin.SpinOnce();
             }
             waitHandle.Dispose();
+            // Work that no thread picked up is cleared here, which also returns the worker to its pool.
+            ClearWork();
         }
 
         private void ClearWork()
@@ -175,7 +177,8 @@ namespace de.BrileTia.Core.Threading
         private void ThreadEntry()
         {
             Queue.TraceSource.TraceInformation("{0}: Started worker Thread!", Name);
-            state.Exchange(BackgroundQueueWorkerState.Running);
+            // A Dispose that came first keeps its state, and the loop below does not run.
+            state.CompareExchange(BackgroundQueueWorkerState.Starting, BackgroundQueueWorkerState.Running);
 
             while (state.Compare(BackgroundQueueWorkerState.Running))
             {
@@ -220,6 +223,8 @@ namespace de.BrileTia.Core.Threading
                 }
                 Queue.TraceSource.TraceInformation("{0}: Done!", Name);
             }
+            // Work assigned but not picked up before the stop is cleared here.
+            ClearWork();
             Queue.TraceSource.TraceInformation("{0}: Stopped worker Thread!", Name);
             // The change to Stopped only happens when the stop came through StopAsync, which set
             // Stopping first.

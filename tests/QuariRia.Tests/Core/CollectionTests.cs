@@ -57,16 +57,49 @@ namespace QuariRia.Tests.Core
             Assert.Equal(0, pool.UnusedItemsCount);
         }
 
+        private sealed class CancellingPool : Pool<string>
+        {
+            public CancellationTokenSource CancelOnHandout;
+            public CancellingPool() : base(new[] { "a" }) { }
+            protected override void OnPoolItemHandleInitialized(PoolItemHandle<string> itemHandle) => CancelOnHandout?.Cancel();
+        }
+
+        [Fact]
+        public void Pool_WaiterCancelledWhileItsHandleIsMadeLeavesTheItemInThePool()
+        {
+            using (var pool = new CancellingPool())
+            {
+                var held = pool.Get();
+                var cancellation = new CancellationTokenSource();
+                var waiting = pool.GetAsync(PoolGetMode.Blocking, cancellation.Token);
+                pool.CancelOnHandout = cancellation;
+
+                held.Release();
+                Assert.True(waiting.IsCanceled);
+                Assert.Equal(1, pool.UnusedItemsCount);
+            }
+        }
+
         private sealed class Lengths : SynchronizedCollection<int, string>
         {
             public Lengths(ObservableCollection<string> source) : base(source) { }
             protected override int CreateItem(string item) => item.Length;
         }
 
+        private sealed class BulkCollection : ObservableCollection<string>
+        {
+            public void ReplaceAll(params string[] items)
+            {
+                Items.Clear();
+                foreach (var item in items) { Items.Add(item); }
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
+        }
+
         [Fact]
         public void SynchronizedCollection_MirrorsAddsRemovesAndMovesConverted()
         {
-            var source = new ObservableCollection<string> { "a", "bb" };
+            var source = new BulkCollection { "a", "bb" };
             using (var mirror = new Lengths(source))
             {
                 var actions = new List<NotifyCollectionChangedAction>();
@@ -86,6 +119,11 @@ namespace QuariRia.Tests.Core
                 Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Move,
                     NotifyCollectionChangedAction.Remove, NotifyCollectionChangedAction.Replace, NotifyCollectionChangedAction.Reset }, actions.ToArray());
                 Assert.ThrowsAny<NotSupportedException>(() => ((ICollection<int>)mirror).Add(1));
+
+                source.ReplaceAll("fff", "g");
+                Assert.Equal(new[] { 3, 1 }, mirror);
+                source.RemoveAt(1);
+                Assert.Equal(new[] { 3 }, mirror);
             }
             source.Add("after dispose");
         }

@@ -21,7 +21,6 @@ namespace QuariRia.Tests.Core
         public async Task AppMutex_SecondStartForwardsItsArgumentsToTheFirst()
         {
             var name = "QuariRia-Tests-" + Guid.NewGuid().ToString("N");
-            // The first instance lives as long as the process, as in App.Main.
             var first = AppMutex.Get(name, false);
             var received = new TaskCompletionSource<string>();
             first.OpenRequest += (s, e) => received.TrySetResult(e);
@@ -35,6 +34,8 @@ namespace QuariRia.Tests.Core
 
             Assert.Equal("install=IM32UPD version=1.2", await Within(received.Task));
             Assert.Throws<InvalidOperationException>(() => first.SendOpenCommand("x"));
+            // Disposed while it waits for the next client.
+            Assert.True(Task.Run(() => first.Dispose()).Wait(10000));
         }
 
         private sealed class ListQueue : BackgroundQueue
@@ -42,7 +43,7 @@ namespace QuariRia.Tests.Core
             public readonly ConcurrentQueue<IWorkItem> Stored = new ConcurrentQueue<IWorkItem>();
             public readonly ConcurrentBag<IProgress> Started = new ConcurrentBag<IProgress>();
 
-            public ListQueue(int workers, bool start = true) : base(workers, "test", 0, 50, start) { }
+            public ListQueue(int workers, bool start = true, int initialDelayMs = 0) : base(workers, "test", initialDelayMs, 50, start) { }
 
             protected override void RemoveWorkItemFromStorage(IWorkItem item) { }
             protected override void SaveWorkItemToStorage(IWorkItem item) => Stored.Enqueue(item);
@@ -87,6 +88,84 @@ namespace QuariRia.Tests.Core
                 queue.Add(late);
                 Assert.Same(late, Assert.Single(queue.Stored));
                 Assert.False(late.Done.Task.IsCompleted);
+            }
+        }
+
+        [Fact]
+        public async Task BackgroundQueue_WaitsItsInitialDelayBeforeLookingForStoredWork()
+        {
+            using (var queue = new ListQueue(1, start: false, initialDelayMs: 60000))
+            {
+                var stored = new CountingWork();
+                queue.Stored.Enqueue(stored);
+                queue.Start();
+
+                await Task.Delay(300);
+                Assert.False(stored.Done.Task.IsCompleted);
+                queue.Update();
+                await Within(stored.Done.Task);
+            }
+        }
+
+        private sealed class StoppableWork : IWorkItem, IDisposable
+        {
+            public readonly TaskCompletionSource<bool> Running = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            private volatile bool executing;
+            public bool Disposed, DisposedWhileRunning;
+
+            public void Execute(BackgroundQueue queue, IProgress progress)
+            {
+                executing = true;
+                Running.TrySetResult(true);
+                SpinWait.SpinUntil(() => progress.IsCanceled, 10000);
+                executing = false;
+            }
+
+            public void Dispose()
+            {
+                Disposed = true;
+                DisposedWhileRunning |= executing;
+            }
+        }
+
+        [Fact]
+        public async Task BackgroundQueue_StopCancelsRunningWorkAndDisposesItOnlyWhenItHasReturned()
+        {
+            using (var queue = new ListQueue(1))
+            {
+                var work = new StoppableWork();
+                queue.Add(work);
+                await Within(work.Running.Task);
+
+                queue.Stop();
+                Assert.True(work.Disposed);
+                Assert.False(work.DisposedWhileRunning);
+            }
+        }
+
+        [Fact]
+        public void BackgroundQueueWorker_DisposeEndsItsThreadAndClearsWorkNotYetPickedUp()
+        {
+            using (var queue = new ListQueue(1, start: false))
+            {
+                var idle = new BackgroundQueueWorker(queue, "idle");
+                var pool = new BackgroundQueueWorkerPool(new[] { idle });
+                var work = new StoppableWork();
+                idle.SetWork(pool.Get(), work);
+                idle.Dispose();
+                Assert.True(work.Disposed);
+                Assert.Equal(1, pool.UnusedItemsCount);
+
+                // Disposed at once, mostly before its new thread has run a line.
+                Assert.True(Task.Run(() =>
+                {
+                    for (var i = 0; i < 20; i++)
+                    {
+                        var started = new BackgroundQueueWorker(queue, "started");
+                        started.StartAsync();
+                        started.Dispose();
+                    }
+                }).Wait(10000));
             }
         }
 
