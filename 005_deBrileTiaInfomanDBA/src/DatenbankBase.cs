@@ -56,6 +56,10 @@ namespace de.BrileTia.Infoman.DBA
 
         public void ClearCache()
         {
+            // Without an enabled cache there is neither lock nor cache to clear.
+            if (!CacheOptions.IsEnabled)
+                return;
+
             lock (_CacheLock)
             {
                 _Cache.Clear();
@@ -127,7 +131,7 @@ namespace de.BrileTia.Infoman.DBA
 
         public virtual DBHandleBase<T, THeader> Open(FileAccess access, FileShare share, bool ignoreCache = false)
         {
-            return InternalOpen(access, share);
+            return InternalOpen(access, share, ignoreCache);
         }
 
         public void ReadBlock(int startOffset, int count, ReadBlockCallback<T> callback)

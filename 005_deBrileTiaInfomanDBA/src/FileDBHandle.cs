@@ -225,7 +225,6 @@ namespace de.BrileTia.Infoman.DBA
                     // writing past the end grows the file.
                     SetFileStreamPosition(startOffset, false);
 
-                    enu.Reset();
                     while (enu.MoveNext())
                     {
                         T itm = enu.Current;

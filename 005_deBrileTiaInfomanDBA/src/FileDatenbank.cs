@@ -105,7 +105,8 @@ namespace de.BrileTia.Infoman.DBA
                 if (fixedSize != null)
                     a *= fixedSize.Value;
 
-                int initLen = System.Runtime.InteropServices.Marshal.SizeOf(typeof(THeader)) + a;
+                // NOHEADER takes no bytes in the file, as CalculateFileBaseAdresse counts it.
+                int initLen = (typeof(THeader) == typeof(NOHEADER) ? 0 : System.Runtime.InteropServices.Marshal.SizeOf(typeof(THeader))) + a;
 
                 if (initLen > fstr.Length)
                     fstr.SetLength(initLen);
@@ -183,7 +184,7 @@ namespace de.BrileTia.Infoman.DBA
 
         protected override DBHandleBase<T, THeader> InternalOpen(FileAccess access, FileShare share, bool ignoreCache)
         {
-            return new FileDBHandle<T, THeader>(this, FileAccess.ReadWrite, FileShare.ReadWrite, ignoreCache);
+            return new FileDBHandle<T, THeader>(this, access, share, ignoreCache);
         }
 
         #endregion // Methoden
