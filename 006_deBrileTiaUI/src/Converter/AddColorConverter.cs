@@ -16,18 +16,20 @@ namespace de.BrileTia.UI.Converter
             // The bound value must be a WPF Color, or the cast throws.
             Color color = (Color)value;
 
+            // The formula takes the alphas as fractions (ScA, 0..1); the colour channels stay bytes.
+            var alpha = 1 - (1 - color.ScA) * (1 - AddColor.ScA);
             var ret = new Color
             {
-                A = (byte)(1 - (1 - color.A) * (1 - AddColor.A)),
+                A = (byte)Math.Round(alpha * 255),
             };
 
             // A fully transparent result keeps black channels, so the division below never divides
             // by zero.
-            if (ret.A < 0.000001) { return ret; }
+            if (alpha < 0.000001) { return ret; }
 
-            ret.R = (byte)(color.R * color.A / ret.A + AddColor.R * AddColor.A * (1 - color.A) / ret.A);
-            ret.G = (byte)(color.G * color.A / ret.A + AddColor.G * AddColor.A * (1 - color.A) / ret.A);
-            ret.B = (byte)(color.B * color.A / ret.A + AddColor.B * AddColor.A * (1 - color.A) / ret.A);
+            ret.R = (byte)Math.Round(color.R * color.ScA / alpha + AddColor.R * AddColor.ScA * (1 - color.ScA) / alpha);
+            ret.G = (byte)Math.Round(color.G * color.ScA / alpha + AddColor.G * AddColor.ScA * (1 - color.ScA) / alpha);
+            ret.B = (byte)Math.Round(color.B * color.ScA / alpha + AddColor.B * AddColor.ScA * (1 - color.ScA) / alpha);
 
             return ret;
         }

@@ -57,8 +57,8 @@ namespace de.BrileTia.UI.Converter
             }
             catch (Exception)
             {
-                // Text that cannot be parsed becomes 0 instead of an error.
-                result = 0;
+                // Text that cannot be parsed leaves the source as it is and shows a conversion error.
+                return DependencyProperty.UnsetValue;
             }
             return result;
         }

@@ -13,7 +13,8 @@ namespace de.BrileTia.UI.Converter
         {
             // Only boxed int or double values are compared; anything else gives null.
             if (parameter == null || value == null || !(value is int || value is double)) { return null; }
-            double? b1 = double.Parse(parameter.ToString()!);
+            // A parameter written in XAML uses the dot, whatever the UI culture.
+            double? b1 = System.Convert.ToDouble(parameter, System.Globalization.CultureInfo.InvariantCulture);
             double b2 = System.Convert.ToDouble(value);
             switch (Type)
             {

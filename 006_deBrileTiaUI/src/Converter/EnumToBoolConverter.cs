@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Data;
 
 namespace de.BrileTia.UI.Converter
 {
@@ -32,14 +33,18 @@ namespace de.BrileTia.UI.Converter
 
         public override object? ConvertBack(object? value, Type targetType, object? parameter, System.Globalization.CultureInfo culture)
         {
-            // Checked sends back the enum parsed from the parameter; unchecked or a non-string
-            // parameter sends back the enum's zero value.
+            // Checked sends back the enum parsed from the parameter; unchecked leaves the source to
+            // the option that is checked now; a non-string parameter sends back the enum's zero value.
             bool useValue = (bool)value!;
             if (parameter is string strValue && useValue)
             {
                 // Parse the parameter string into the enum type
                 var enumValue = Enum.Parse(targetType, strValue);
                 return enumValue;
+            }
+            else if (!useValue)
+            {
+                return Binding.DoNothing;
             }
             else
             {

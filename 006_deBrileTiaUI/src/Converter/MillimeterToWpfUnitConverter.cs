@@ -26,7 +26,7 @@ namespace de.BrileTia.UI.Converter
 
 			var val = value.ChangeType<double>();
 			val = val / 25.4;
-			return val * 1.0 / 96.0;
+			return val * 96.0;
 		}
 
 		/// <summary>Converts a value.</summary>
@@ -44,7 +44,7 @@ namespace de.BrileTia.UI.Converter
 				return double.NaN;
 
 			var val = value.ChangeType<double>();
-			val = val / (1.0 / 96.0);
+			val = val / 96.0;
 			return val * 25.4;
 		}
 	}

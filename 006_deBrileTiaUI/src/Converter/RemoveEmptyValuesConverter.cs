@@ -60,8 +60,8 @@ namespace de.BrileTia.UI.Converter
             }
             else if (type.IsGenericType)
             {
-                // For a generic input the first type argument is used as the type to create.
-                subType = type.GetGenericArguments()[0];
+                // A generic input is filled into a List of its first type argument.
+                subType = typeof(System.Collections.Generic.List<>).MakeGenericType(type.GetGenericArguments()[0]);
             }
             if (value.IsCompatibleTo(typeof(IList)) | isArray)
             {
@@ -74,8 +74,8 @@ namespace de.BrileTia.UI.Converter
 
             while (enumerator.MoveNext())
             {
-                // Each item is compared with Equals on the item itself, so a null item throws.
-                bool ret = enumerator.Current.Equals(InternalEquals);
+                // Null items compare equal to a null Equals, so they are removed by default.
+                bool ret = object.Equals(enumerator.Current, InternalEquals);
                 if (IsNot) { ret = !ret; }
                 if (ret)
                 {

@@ -18,7 +18,7 @@ namespace de.BrileTia.UI.SaveWindowState
 		{
 			// XmlSerializer must know every concrete StateElement subtype up front, so the extra
 			// types are passed in; the same set is built for reading and writing.
-			var serializer = new XmlSerializer(typeof(StateObject), this.GetAdditionalTypesAsArray());
+			var serializer = this.GetSerializer();
 			var result = serializer.Deserialize(stream);
 			return (StateObject)result;
 		}
@@ -26,11 +26,31 @@ namespace de.BrileTia.UI.SaveWindowState
 		/// <inheritdoc />
 		public void Serialize(Stream stream, StateObject states)
 		{
-			var serializer = new XmlSerializer(typeof(StateObject), this.GetAdditionalTypesAsArray());
+			var serializer = this.GetSerializer();
 			serializer.Serialize(stream, states);
 		}
 
 		protected virtual IEnumerable<Type> GetAdditionalTypes() => null;
+
+		/// <summary>
+		/// A serializer built with extra types makes an assembly that is never unloaded, so one is
+		/// kept per set of types.
+		/// </summary>
+		private XmlSerializer GetSerializer()
+		{
+			var types = this.GetAdditionalTypesAsArray();
+			var key = string.Join(";", types.Select(t => t.AssemblyQualifiedName).OrderBy(n => n));
+			lock (Serializers)
+			{
+				if (!Serializers.TryGetValue(key, out var serializer))
+				{
+					Serializers[key] = serializer = new XmlSerializer(typeof(StateObject), types);
+				}
+				return serializer;
+			}
+		}
+
+		private static readonly Dictionary<string, XmlSerializer> Serializers = new Dictionary<string, XmlSerializer>();
 
 		/// <summary>
 		/// Duplicates across the three sources collapse in the set, so the same type listed twice
