@@ -81,13 +81,18 @@ namespace de.BrileTia.UI.Designer
                 return;
             if (!DesignerProperties.GetIsInDesignMode(c))
                 return;
-            // The value must be an absolute URI; null or a relative path makes the Uri constructor
-            // throw.
+            // Null clears the background again; a relative path is taken relative to the
+            // application.
+            if (e.NewValue == null)
+            {
+                c.ClearValue(Control.BackgroundProperty);
+                return;
+            }
             var b = new ImageBrush
             {
                 Stretch = Stretch.UniformToFill,
                 TileMode = TileMode.None,
-                ImageSource = new BitmapImage(new Uri(e.NewValue?.ToString()))
+                ImageSource = new BitmapImage(new Uri(e.NewValue.ToString(), UriKind.RelativeOrAbsolute))
             };
             c.Background = b;
         }
