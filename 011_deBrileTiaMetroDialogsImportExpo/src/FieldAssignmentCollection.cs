@@ -57,9 +57,15 @@ namespace de.BrileTia.Metro.Dialogs.ImportExport
 
         protected override void OnItemRemoved(FieldAssignment item)
         {
-            // A removed assignment still marked loading is not taken out of the set here, so
-            // IsLoading can stay true until it reports false.
+            // A removed assignment still marked loading is taken out of the set here, since its
+            // later reports are no longer heard.
             item.IsLoadingChanged -= FieldAssignment_IsLoadingChanged;
+            Byte b;
+            if (loadingAssignments.TryRemove(item, out b))
+            {
+                IsLoadingChanged?.Invoke(this, IsLoading);
+                RaisePropertyChanged(nameof(IsLoading));
+            }
             base.OnItemRemoved(item);
         }
 
