@@ -145,9 +145,10 @@ namespace QuariRia
                 notification = false;
             }
 
+            // Taken here, so a later check's new source does not replace this run's token.
+            CancellationToken cancellationToken = checkForNewVersionsCancellationTokenSource.Token;
             return Task.Run(() =>
             {
-                CancellationToken cancellationToken = checkForNewVersionsCancellationTokenSource.Token;
                 try
                 {
                     ApplictionCollection newVersionInfo = UpdateChecker.GetNewestVersions(Config.UseDownloadProxy);
@@ -194,7 +195,7 @@ namespace QuariRia
 
                         if (notification) installerFlagsForAll |= InstallerFlags.Notifications;
 
-                        foreach (Software updatable in Softwares)
+                        foreach (Software updatable in updatesAvalible)
                         {
                             InstallerFlags flags = InstallerFlags.None;
                             if (updatable.AutoInstallEnabled)
@@ -411,7 +412,7 @@ namespace QuariRia
 
         /// <summary>
         /// Keeps apps with no module name or a licensed module, plus apps with hide mode Disable
-        /// even when unlicensed. Returns null, not an empty collection, when none remain.
+        /// even when unlicensed. Returns an empty collection when none remain.
         /// </summary>
         private static ReadOnlyCollection<AvalibleVersionInfo> FilterActiveApplications(IEnumerable<AvalibleVersionInfo> apps, ReadOnlyCollection<string> regModules)
         {
@@ -427,7 +428,6 @@ namespace QuariRia
                 }
             }
 
-            if (result.Count == 0) return null;
             return result.AsReadOnly();
         }
 

@@ -63,7 +63,7 @@ namespace QuariRia
                 if (this.IconName == null)
                     return null;
 
-                return "pack://application:,,,/" + typeof(AvalibleVersionInfo).Assembly.FullName + ";component/Resources/Icons/" + this.IconName;
+                return "pack://application:,,,/" + typeof(AvalibleVersionInfo).Assembly.GetName().Name + ";component/Resources/Icons/" + this.IconName;
             }
         }
 

@@ -41,7 +41,7 @@ namespace QuariRia
         public static Dictionary<string, FileTypeInfo> PostInstallActions => _PostInstallActions ?? (_PostInstallActions = new Dictionary<string, FileTypeInfo>()
         {
             { ".EXE", new FileTypeInfo(PostActionExe, new MagicNumber(0, (byte)'M', (byte)'Z'), new MagicNumber(0, (byte)'Z', (byte)'M')) },
-            { ".ZIP", new FileTypeInfo(PostActionZip, new MagicNumber(0, 0x50, 0x4B, 0x03, 0x04), new MagicNumber(0, 0x50, 0x4B, 0x03, 0x06), new MagicNumber(0, 0x50, 0x4B, 0x03, 0x08)) }
+            { ".ZIP", new FileTypeInfo(PostActionZip, new MagicNumber(0, 0x50, 0x4B, 0x03, 0x04), new MagicNumber(0, 0x50, 0x4B, 0x05, 0x06), new MagicNumber(0, 0x50, 0x4B, 0x07, 0x08)) }
         });
 
         static List<string> _CleanableFileExtensions;
@@ -480,11 +480,23 @@ namespace QuariRia
 
                 };
 
-                client.DownloadFileCompleted += (s, e) => downloadWaitHandle.Set();
+                Exception downloadError = null;
+                client.DownloadFileCompleted += (s, e) =>
+                {
+                    downloadError = e.Cancelled ? null : e.Error;
+                    downloadWaitHandle.Set();
+                };
 
                 client.DownloadFileAsync(new Uri(downloadURL), downloadFileName);
 
                 downloadWaitHandle.WaitOne();
+
+                // A failed download leaves no partial file behind; the caller shows the error.
+                if (downloadError != null)
+                {
+                    File.Delete(downloadFileName);
+                    throw downloadError;
+                }
             }
             if (progress.IsCanceled)
             {
@@ -741,7 +753,9 @@ namespace QuariRia
             {
                 StartInfo = {
                     FileName = installFile,
-                    Arguments = "-PATHFORBROWSER "+directory+"\\"
+                    // Quoted for paths with spaces; the closing backslash is doubled so that it does
+                    // not escape the quote.
+                    Arguments = "-PATHFORBROWSER \""+directory+"\\\\\""
                 }
             };
             p.Start();
@@ -1060,7 +1074,7 @@ namespace QuariRia
             {
                 soft.Progress.Message = AppEx.AppFindString("stoppingApps");
                 return dispatcher.Invoke(() =>
-                    MetroMessageBox.Show(AppEx.AppFindString("canNotStopRunningApps", string.Join(Environment.NewLine, executedFiles)), AppEx.AppFindString("validating"), MessageBoxButton.OKCancel, MessageBoxImage.Warning)) == MessageBoxResult.OK;
+                    MetroMessageBox.Show(AppEx.AppFindString("canNotStopRunningApps", string.Join(Environment.NewLine, runningApps)), AppEx.AppFindString("validating"), MessageBoxButton.OKCancel, MessageBoxImage.Warning)) == MessageBoxResult.OK;
             }
 
             return true;

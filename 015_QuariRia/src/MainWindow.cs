@@ -17,6 +17,8 @@ namespace QuariRia
             // shows the ring at once.
             App.CheckingForUpdatesStatusChanged += App_CheckingForUpdatesStatusChanged;
             App_CheckingForUpdatesStatusChanged(this, App.CheckingForUpdatesStatus);
+            // A closed window is no longer updated, nor kept alive by the static event.
+            Closed += (s, e) => App.CheckingForUpdatesStatusChanged -= App_CheckingForUpdatesStatusChanged;
         }
 
         private void App_CheckingForUpdatesStatusChanged(object sender, bool e)

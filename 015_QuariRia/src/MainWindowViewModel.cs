@@ -233,6 +233,13 @@ namespace QuariRia
                                 Directory.Delete(target, true);
                             }
                         }
+                        else
+                        {
+                            // An empty target folder makes way for the moved one.
+                            canMove = true;
+
+                            Directory.Delete(target, true);
+                        }
                     }
                     else
                         canMove = true;
