@@ -162,9 +162,14 @@ namespace de.BrileTia.PIM.Tools.VerkauferdatenImport
                         Left = JoinBuilder.FromMappableRelation<THasMerkmal, Merkmal>(),
                         Join = Join.Left,
                         Right = TableName.FromMappableObject<PIMString>(),
-                        On = FieldComparer.FromMappableObject<Merkmal, PIMString>("StringSetID", Operator.Equal, "IDStringSet")
+                        // The land belongs to the join condition: in the WHERE it would drop the
+                        // Merkmale without a string row in that land.
+                        On = new AndWhere
+                        {
+                            FieldComparer.FromMappableObject<Merkmal, PIMString>("StringSetID", Operator.Equal, "IDStringSet"),
+                            FieldValueComparer.FromMappableObject<PIMString>("IDLand", Operator.Equal, landID, true)
+                        }
                     };
-                    where.Add(FieldValueComparer.FromMappableObject<PIMString>("IDLand", Operator.Equal, landID, true));
                 }
                 else
                 {
