@@ -67,6 +67,15 @@ namespace de.BrileTia.Updater
                     if (installerPath == null)
                         installerPath = InstallLatestUpdater();
 
+                    // An install that yields no path starts nothing.
+                    if (installerPath == null)
+                    {
+                        return new Result()
+                        {
+                            IsBeta = version.IsBeta,
+                        };
+                    }
+
                     // Each argument is quoted as a whole so that an app key or version containing
                     // spaces stays one argument.
                     Process.Start(installerPath, $"\"install={appkey}\" \"version={version.Version}\"");

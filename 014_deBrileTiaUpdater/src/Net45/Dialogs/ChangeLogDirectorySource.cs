@@ -30,11 +30,23 @@ namespace de.BrileTia.Updater.Net45.Dialogs
                 if (_Files == null)
                 {
                     List<ChangeLogStream> files = new List<ChangeLogStream>();
-                    foreach (var file in Directory.EnumerateFiles(this.SearchDirectory, "*", this.SearchOption))
+                    try
                     {
-                        string name;
-                        if (IsChangeLogFile(file, out name))
-                            files.Add(new ChangeLogStream(name, File.OpenRead(file)));
+                        foreach (var file in Directory.EnumerateFiles(this.SearchDirectory, "*", this.SearchOption))
+                        {
+                            string name;
+                            if (IsChangeLogFile(file, out name))
+                                files.Add(new ChangeLogStream(name, File.OpenRead(file)));
+                        }
+                    }
+                    catch
+                    {
+                        // A file that cannot be opened closes the ones opened before it.
+                        foreach (var opened in files)
+                        {
+                            opened.Dispose();
+                        }
+                        throw;
                     }
 
                     _Files = files.ToReadOnlyCollection();

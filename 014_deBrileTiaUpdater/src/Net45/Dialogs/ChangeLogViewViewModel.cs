@@ -13,9 +13,14 @@ namespace de.BrileTia.Updater.Net45.Dialogs
         public ChangeLogViewViewModel(ChangeLogViewDialog dialogSettings)
         {
             DialogSettings = dialogSettings;
-            // Clearing Items makes the list load again from the current sources.
-            DialogSettings.Sources.Changed += (s, e) => Items = null;
+            DialogSettings.Sources.Changed += Sources_Changed;
         }
+
+        /// <summary>
+        /// Clearing Items makes the list load again from the current sources. The window removes
+        /// this handler when it closes.
+        /// </summary>
+        internal void Sources_Changed(object sender, EventArgs e) => Items = null;
 
         public ChangeLogViewDialog DialogSettings { get; }
 

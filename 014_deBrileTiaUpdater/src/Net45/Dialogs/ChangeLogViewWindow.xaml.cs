@@ -17,6 +17,7 @@ namespace de.BrileTia.Updater.Net45.Dialogs
             this.viewModel = new ChangeLogViewViewModel(dialog);
             this.DataContext = viewModel;
             this.viewModel.ItemsLoaded += ViewModel_ItemsLoaded;
+            this.Closed += (s, e) => dialog.Sources.Changed -= this.viewModel.Sources_Changed;
         }
 
         private void ViewModel_ItemsLoaded(object sender, ObservableCollection<IChangeLog> e)
