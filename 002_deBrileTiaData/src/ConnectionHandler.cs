@@ -542,7 +542,16 @@ namespace de.BrileTia.Data
 
             connection.ConnectionString = connectionStringBuilder.ToString();
 
-            connection.Open();
+            try
+            {
+                connection.Open();
+            }
+            catch
+            {
+                // A connection that cannot be opened is released here; the caller never gets it.
+                connection.Dispose();
+                throw;
+            }
 
             return connection;
         }

@@ -18,19 +18,20 @@ namespace de.BrileTia.Data.SQL.Builder
                               ICloneable<InSubquery>
     {
         #region Field
-        public string Field { get; set; }
+        public FieldReference Field { get; set; }
         #endregion
 
         #region HasValues
-        public bool HasValues => false == string.IsNullOrWhiteSpace(Field);
+        // Without a subquery only ExecuteOnEmpty has something to write.
+        public bool HasValues => null != Field && (null != Select || NoItemsBehaviour == InBuilderNoItemsBehavior.ExecuteOnEmpty);
         #endregion
 
         #region IsNot
         public bool IsNot { get; set; }
         #endregion
 
-        #region NoItemsBehavior
-        public InBuilderNoItemsBehavior NoItemsBehavior { get; set; }
+        #region NoItemsBehaviour
+        public InBuilderNoItemsBehavior NoItemsBehaviour { get; set; }
         #endregion
 
         #region Select
@@ -40,10 +41,10 @@ namespace de.BrileTia.Data.SQL.Builder
         #region Build()
         public void Build(StringBuilder builder, FormatInfos format, int indent)
         {
-            // With no subquery and this behavior, writes a comparison of an empty string with a
+            // With no subquery and ExecuteOnEmpty, writes a comparison of an empty string with a
             // message literal, which is never true, so the condition matches no rows instead of
             // emitting an empty IN.
-            if (NoItemsBehavior == InBuilderNoItemsBehavior.Expression_1Eq2 && null == Select)
+            if (NoItemsBehaviour == InBuilderNoItemsBehavior.ExecuteOnEmpty && null == Select)
             {
                 builder.Append("''=" + ("In Builder '" + this.Field + "' does not have any values!").ToSQLValueString(StringEscapeOptions.IncludeLeadingTrailingSingleQuote));
                 return;
@@ -71,7 +72,7 @@ namespace de.BrileTia.Data.SQL.Builder
             return new InSubquery()
             {
                 Field = this.Field,
-                NoItemsBehavior = this.NoItemsBehavior,
+                NoItemsBehaviour = this.NoItemsBehaviour,
                 IsNot = this.IsNot,
                 Select = this.Select?.TryClone(),
             };
