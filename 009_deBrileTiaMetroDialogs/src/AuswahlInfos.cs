@@ -51,6 +51,11 @@ namespace de.BrileTia.Metro.Dialogs
         {
             var displayMemberBinding = DisplayMemberBinding;
             var cellTemplate = CellTemplate;
+            // CellTemplate wins, since a GridViewColumn with DisplayMemberBinding ignores it.
+            if (cellTemplate != null)
+            {
+                displayMemberBinding = null;
+            }
 
             if (contentBinding != null)
             {
