@@ -140,7 +140,8 @@ namespace QuariRia.Tests.UI
 
             list.Error = new InvalidOperationException("database down");
             list.SearchText = "A";
-            await Until(() => list.Items != null);
+            // The error is reported after the empty list is published.
+            await Until(() => list.Items != null && list.Errors.Count > 0);
             Assert.Empty(list.Items);
             Assert.Same(list.Error, Assert.Single(list.Errors));
             Assert.Equal(3, list.Loads);
