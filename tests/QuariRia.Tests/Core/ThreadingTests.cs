@@ -35,7 +35,8 @@ namespace QuariRia.Tests.Core
             Assert.Equal("install=IM32UPD version=1.2", await Within(received.Task));
             Assert.Throws<InvalidOperationException>(() => first.SendOpenCommand("x"));
             // Disposed while it waits for the next client.
-            Assert.True(Task.Run(() => first.Dispose()).Wait(10000));
+            var disposed = Task.Run(() => first.Dispose());
+            Assert.Same(disposed, await Task.WhenAny(disposed, Task.Delay(10000)));
         }
 
         private sealed class ListQueue : BackgroundQueue
@@ -144,7 +145,7 @@ namespace QuariRia.Tests.Core
         }
 
         [Fact]
-        public void BackgroundQueueWorker_DisposeEndsItsThreadAndClearsWorkNotYetPickedUp()
+        public async Task BackgroundQueueWorker_DisposeEndsItsThreadAndClearsWorkNotYetPickedUp()
         {
             using (var queue = new ListQueue(1, start: false))
             {
@@ -157,7 +158,7 @@ namespace QuariRia.Tests.Core
                 Assert.Equal(1, pool.UnusedItemsCount);
 
                 // Disposed at once, mostly before its new thread has run a line.
-                Assert.True(Task.Run(() =>
+                var disposed = Task.Run(() =>
                 {
                     for (var i = 0; i < 20; i++)
                     {
@@ -165,7 +166,8 @@ namespace QuariRia.Tests.Core
                         started.StartAsync();
                         started.Dispose();
                     }
-                }).Wait(10000));
+                });
+                Assert.Same(disposed, await Task.WhenAny(disposed, Task.Delay(10000)));
             }
         }
 
