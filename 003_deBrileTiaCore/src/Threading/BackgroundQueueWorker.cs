@@ -148,7 +148,8 @@ namespace de.BrileTia.Core.Threading
                 spin.SpinOnce();
             }
             waitHandle.Dispose();
-            // Work that no thread picked up is cleared here, which also returns the worker to its pool.
+            // Work that no thread picked up is cleared here, which also returns the worker to its
+            // pool.
             ClearWork();
         }
 

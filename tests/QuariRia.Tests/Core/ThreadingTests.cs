@@ -11,9 +11,15 @@ namespace QuariRia.Tests.Core
 {
     public class ThreadingTests
     {
-        private static async Task<T> Within<T>(Task<T> task)
+        private static async Task Within(Task task)
         {
             Assert.Same(task, await Task.WhenAny(task, Task.Delay(10000)));
+            await task;
+        }
+
+        private static async Task<T> Within<T>(Task<T> task)
+        {
+            await Within((Task)task);
             return await task;
         }
 
@@ -35,8 +41,7 @@ namespace QuariRia.Tests.Core
             Assert.Equal("install=IM32UPD version=1.2", await Within(received.Task));
             Assert.Throws<InvalidOperationException>(() => first.SendOpenCommand("x"));
             // Disposed while it waits for the next client.
-            var disposed = Task.Run(() => first.Dispose());
-            Assert.Same(disposed, await Task.WhenAny(disposed, Task.Delay(10000)));
+            await Within(Task.Run(() => first.Dispose()));
         }
 
         private sealed class ListQueue : BackgroundQueue
@@ -158,7 +163,7 @@ namespace QuariRia.Tests.Core
                 Assert.Equal(1, pool.UnusedItemsCount);
 
                 // Disposed at once, mostly before its new thread has run a line.
-                var disposed = Task.Run(() =>
+                await Within(Task.Run(() =>
                 {
                     for (var i = 0; i < 20; i++)
                     {
@@ -166,8 +171,7 @@ namespace QuariRia.Tests.Core
                         started.StartAsync();
                         started.Dispose();
                     }
-                });
-                Assert.Same(disposed, await Task.WhenAny(disposed, Task.Delay(10000)));
+                }));
             }
         }
 
